@@ -198,7 +198,7 @@ public class Agent : TTUIPage
         var url = Global.mCfg.OrderUrl + "/khj/appapi/recordytw";
         var reqData = JObject.Parse("{}");
         reqData.Add("uId", Global.mPlayer["userId"]);
-        reqData.Add("unionId", Global.mPlayer["unionid"]);
+        reqData.Add("unionId", Global.mPlayer["unionId"]);
         reqData.Add("type", mYongjinType);
         // Old rows are cleared before the request, so stale rows are not shown while waiting.
         mYongJinListData.RemoveAll();
@@ -269,7 +269,7 @@ public class Agent : TTUIPage
         var url = Global.mCfg.OrderUrl + "/khj/appapi/recordytw";
         var reqData = JObject.Parse("{}");
         reqData.Add("uId", Global.mPlayer["userId"]);
-        reqData.Add("unionId", Global.mPlayer["unionid"]);
+        reqData.Add("unionId", Global.mPlayer["unionId"]);
         reqData.Add("type", 3);
         mTixianListData.RemoveAll();
         if (mTixianListview != null)
@@ -320,7 +320,7 @@ public class Agent : TTUIPage
         var url = Global.mCfg.OrderUrl + "/khj/appapi/recordytw";
         var reqData = JObject.Parse("{}");
         reqData.Add("uId", Global.mPlayer["userId"]);
-        reqData.Add("unionId", Global.mPlayer["unionid"]);
+        reqData.Add("unionId", Global.mPlayer["unionId"]);
         reqData.Add("type", 4);
         mTeamListData.RemoveAll();
         if (mTeamListview != null)

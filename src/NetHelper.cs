@@ -252,7 +252,7 @@ public class NetHelper {
 	public void OpenGoodsDetail(int itemId)
 	{
 		int v0 = (int)Mathf.Floor (itemId / 10000);
-		string baseUrl = string.Format ("http://cdn.example/p_image/lipstick/{0}/", v0);
+		string baseUrl = string.Format (Global.mCfg.ResUrl + "/p_image/lipstick/{0}/", v0);
 		string finalUrl = string.Format (baseUrl + "{0}.json", itemId);
 		Global.mHttpUtil.Get (finalUrl, (int ret, string resp) => {
 			if(ret == 0){
@@ -314,7 +314,7 @@ public class NetHelper {
 
 	public void GetServerVersion(Action<JObject> callback)
 	{
-		string uri = "http://cdn.example/ulipstick/version.txt";
+		string uri = Global.mCfg.ResUrl + "/ulipstick/version.txt";
 		Global.mHttpUtil.Get(uri, (int ret, string respStr) => {
 			if(ret == 0)
 			{
@@ -569,7 +569,7 @@ public class NetHelper {
 
 	public void putRecordData(string periodName, int periodId, int uid, int playingId, int score, string data, Action<JObject> callback)
 	{
-		string uri = string.Format("https://upload.example/UPLOAD_TOKEN_PLACEHOLDER/{0}_{1}/{2}_{3}_{4}", periodName, periodId, uid, playingId ,score);
+		string uri = string.Format(Global.mCfg.RecordUrl + "/UPLOAD_TOKEN_PLACEHOLDER/{0}_{1}/{2}_{3}_{4}", periodName, periodId, uid, playingId ,score);
 		Global.mHttpUtil.putRecord (uri, data, (int ret, JObject resp) => {
 			if(ret == 0){
 				if(callback == null) {
