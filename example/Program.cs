@@ -53,12 +53,19 @@ public static class Program
         return true;
     }
 
-    public static void Main()
+    /// <summary>Starts the server stand-in and the game, and runs its first half second.</summary>
+    public static GameServer.Server Boot()
     {
         GameServer.Server server = StartServer();
         RegisterScenes();
         Host.Start("App");
         Host.Run(0.5f);
+        return server;
+    }
+
+    public static void Main()
+    {
+        GameServer.Server server = Boot();
         string line;
         while ((line = Console.ReadLine()) != null)
         {

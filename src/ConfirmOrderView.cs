@@ -103,7 +103,7 @@ public class ConfirmOrderView : TTUIPage
         sendData.Add("receiveName", playerAdress["name"]);
         // City and detail are joined with no separator.
         sendData.Add("address", (string)playerAdress["city"]+(string)playerAdress["detail"]);
-        sendData.Add("unionid", Global.mPlayer["unionid"]);
+        sendData.Add("unionid", Global.mPlayer["unionId"]);
         sendData.Add("seed", Global.mPlayer["seed"]);
 
         JArray orderIdArr = JArray.Parse("[]");

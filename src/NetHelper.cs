@@ -169,7 +169,7 @@ public class NetHelper {
 		jreq.Add("type", "alipay");
 		jreq.Add("serialNum", serialNum);
 		jreq.Add("uid", Global.mPlayer ["userId"]);
-		jreq.Add("openId", Global.mPlayer ["unionid"]);
+		jreq.Add("openId", Global.mPlayer ["unionId"]);
 		jreq.Add("platform", UIHelper.GetPlatformStr());
 		jreq.Add("enterType", string.Empty);
 		jreq.Add("channel", UIHelper.GetPlatformStr());
@@ -197,7 +197,7 @@ public class NetHelper {
         jreq.Add("type", "apple");
         jreq.Add("serialNum", serialNum);
         jreq.Add("uid", Global.mPlayer["userId"]);
-        jreq.Add("openId", Global.mPlayer["unionid"]);
+        jreq.Add("openId", Global.mPlayer["unionId"]);
         jreq.Add("platform", UIHelper.GetPlatformStr());
         jreq.Add("enterType", string.Empty);
         jreq.Add("channel", UIHelper.GetPlatformStr());

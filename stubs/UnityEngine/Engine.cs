@@ -47,7 +47,7 @@ namespace UnityEngine
             Transform t = go.transform;
             for (int i = parts.Length - 1; i >= 0; i--)
             {
-                while (t != null && t.name != parts[i]) { if (i == parts.Length - 1) return false; t = t.parent; }
+                while (t != null && t.name != parts[i] && t.name != parts[i] + "(Clone)") { if (i == parts.Length - 1) return false; t = t.parent; }
                 if (t == null) return false;
                 t = t.parent;
             }
