@@ -60,7 +60,10 @@ public sealed class GameSession : IDisposable
         throw new ArgumentException(name);
     }
 
-    public object Static(string type, string member)
+    /// <summary>The game's player data (Global.mPlayer).</summary>
+    public Newtonsoft.Json.Linq.JObject Player => (Newtonsoft.Json.Linq.JObject)Static("Global", "mPlayer");
+
+    public dynamic Static(string type, string member)
     {
         Type t = Type(type);
         const BindingFlags any = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
@@ -71,6 +74,9 @@ public sealed class GameSession : IDisposable
 
     /// <summary>The server stand-in's player of this session.</summary>
     public dynamic ServerPlayer(string unionId = "test-user-1") { return server.GetType().GetMethod("Player").Invoke(server, new object[] { unionId }); }
+
+    /// <summary>The server stand-in's settings, read when a player is first created.</summary>
+    public dynamic ServerSettings => server.GetType().GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
 
     public void Dispose()
     {

@@ -61,8 +61,9 @@ namespace GameServer
 
         public void Stop()
         {
-            listener?.Close();
             lock (sockets) foreach (var s in sockets) s.Abort();
+            listener?.Stop();
+            listener?.Close();
         }
 
         async Task Accept()
