@@ -24,7 +24,7 @@ namespace SuperScrollView
         readonly List<GameObject> items = new List<GameObject>();
         protected int count;
         int first, building;
-        bool again;
+        bool again, unbuilt;
 
         public int ItemTotalCount => count;
         Transform Content { get { ScrollRect s = GetComponent<ScrollRect>(); return s != null && s.content != null ? s.content : transform; } }
@@ -49,12 +49,17 @@ namespace SuperScrollView
             Refresh();
         }
 
+        /// <summary>A list set up before it is laid out shows its first items on its first frame.</summary>
+        protected void Init(int itemCount) { count = itemCount; unbuilt = true; }
+        void Update() { if (unbuilt) Refresh(); }
+
         public void RefreshAllShownItem() { Refresh(); }
         public void MovePanelToItemIndex(int itemIndex, float offset) { first = itemIndex; Refresh(); }
 
         protected void Refresh()
         {
             if (building > 0) { again = true; return; }
+            unbuilt = false;
             for (int pass = 0; pass < 3; pass++)
             {
                 again = false;
@@ -83,7 +88,7 @@ namespace SuperScrollView
         public void InitListView(int itemTotalCount, Func<LoopListView2, int, LoopListViewItem2> onGetItemByIndex, LoopListViewInitParam initParam = null)
         {
             this.onGetItemByIndex = onGetItemByIndex;
-            SetListItemCount(itemTotalCount);
+            Init(itemTotalCount);
         }
         public void ResetListView(bool resetPos = true) { Refresh(); }
         protected override LoopListViewItem2 Create(int index)
@@ -101,7 +106,7 @@ namespace SuperScrollView
         public void InitListView(int itemTotalCount, GridViewLayoutParam layoutParam, Func<LoopStaggeredGridView, int, LoopStaggeredGridViewItem> onGetItemByIndex, object initParam = null)
         {
             this.onGetItemByIndex = onGetItemByIndex;
-            SetListItemCount(itemTotalCount);
+            Init(itemTotalCount);
         }
         protected override LoopStaggeredGridViewItem Create(int index)
         {

@@ -227,7 +227,13 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.GetValue(from) is UnityEventBase events)
+                    {
+                        var copy = (UnityEventBase)f.GetValue(to);
+                        foreach (var (target, method, arg) in events.persistent) copy.persistent.Add(((Object)Remap(target, map), method, arg));
+                        continue;
+                    }
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
         }

@@ -7,7 +7,22 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    public abstract class UnityEventBase { }
+    /// <summary>
+    /// Holds the calls set up in a prefab (persistent: a target, a method and an argument), which
+    /// RemoveAllListeners keeps and Instantiate copies, as Unity's inspector-set listeners are.
+    /// </summary>
+    public abstract class UnityEventBase
+    {
+        internal readonly List<(Object target, string method, object arg)> persistent = new List<(Object, string, object)>();
+        protected void InvokePersistent()
+        {
+            foreach (var (target, method, arg) in persistent.ToArray())
+            {
+                var m = target.GetType().GetMethod(method);
+                m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { System.Convert.ChangeType(arg, m.GetParameters()[0].ParameterType) });
+            }
+        }
+    }
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
@@ -17,7 +32,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -120,7 +135,8 @@ namespace UnityEngine.UI
     public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable() && isActiveAndEnabled) onClick.Invoke(); }
     }
 
