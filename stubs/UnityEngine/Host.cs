@@ -24,9 +24,8 @@ namespace StandIn
         {
             SceneManager.LoadScene(firstScene);
             SceneManager.ProcessPending();
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly a in GameAssemblies())
             {
-                if (a.IsDynamic || a.GetName().Name.StartsWith("System") || a.GetName().Name.StartsWith("Microsoft")) continue;
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
                 foreach (Type t in types)
@@ -35,6 +34,13 @@ namespace StandIn
                             if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null) m.Invoke(null, null);
             }
             Step();
+        }
+
+        /// <summary>The game's and the stand-ins' assemblies: those of this engine's load context.</summary>
+        internal static IEnumerable<Assembly> GameAssemblies()
+        {
+            foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Host).Assembly).Assemblies)
+                if (!a.IsDynamic && !a.GetName().Name.StartsWith("System") && !a.GetName().Name.StartsWith("Microsoft")) yield return a;
         }
 
         /// <summary>One frame: waits (bounded) for requests in flight, then runs the lifecycle.</summary>
