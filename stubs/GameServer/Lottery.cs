@@ -57,8 +57,8 @@ namespace GameServer
             r.Win = r.Sales.First(x => r.WinCode < x.First + x.Count);
             r.End = Now();
             lotDrawn.Add(r);
-            foreach (var h in r.Sales.Where(x => x.P != null)) h.P.Extra["lotteryWin"] = true;
-            if (r.Win.P != null) AddPrize(r.Win.P, r.Goods, 0);
+            // only the winner is told: Duobao opens DBWinDetail, which shows a won period
+            if (r.Win.P != null) { r.Win.P.Extra["lotteryWin"] = true; AddPrize(r.Win.P, r.Goods, 0); }
             NewLotPeriod(r.Goods, r.Price, r.Total);
             return s;
         }
@@ -155,7 +155,7 @@ namespace GameServer
             Register("lotteryWinInfo", (p, d) =>
             {
                 p.Extra["lotteryWin"] = false;
-                return new JObject { ["winInfo"] = new JArray(lotDrawn.AsEnumerable().Reverse().Where(r => r.Sales.Any(s => s.P == p)).Select(r => Drawn(r, p))) };
+                return new JObject { ["winInfo"] = new JArray(lotDrawn.AsEnumerable().Reverse().Where(r => r.Win.P == p).Select(r => Drawn(r, p))) };
             });
         }
     }
