@@ -53,9 +53,14 @@ namespace GameServer
         public void Start(string prefix = "http://127.0.0.1:7450/")
         {
             Root = prefix.TrimEnd('/');
-            listener = new HttpListener();
-            listener.Prefixes.Add(Root + "/");
-            listener.Start();
+            // A port just given up by an earlier run on this machine may take a moment to free.
+            for (int tries = 0; ; tries++)
+            {
+                listener = new HttpListener();
+                listener.Prefixes.Add(Root + "/");
+                try { listener.Start(); break; }
+                catch (HttpListenerException) when (tries < 100) { listener.Close(); Thread.Sleep(200); }
+            }
             Task.Run(Accept);
         }
 
@@ -130,6 +135,7 @@ namespace GameServer
             p.Head = Root + "/res/head/" + p.UserId + ".png";
             if (s.WeekCard) p.WeekCardEnd = DateTime.Today.AddDays(s.WeekCardDays);
             foreach (var g in s.Prizes) AddPrize(p, g[0], g[1]);
+            foreach (var l in s.ScoreLog) p.ScoreLog.Insert(0, PlayerData.Log(l[1], l[0] == 0 ? "" : l[0].ToString()));
             return p;
         }
 

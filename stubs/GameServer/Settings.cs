@@ -6,6 +6,7 @@ namespace GameServer
     public class Settings
     {
         public int Coins = 1000, Free = 1, Score = 500, MinuteCards = 1, MinuteCardSeconds = 600;
+        public int[][] ScoreLog = { new[] { 0, 520 }, new[] { 10002, -20 } }; // a new player's score history, oldest first: goods id (0 none), change
         public bool WeekCard = false; // new players get a week card with today's reward pending
         public int WeekCardDays = 7, WeekCardCoins = 100;
         public bool Agent = false;
