@@ -109,6 +109,7 @@ public class Agent : TTUIPage
         base.OnHide();
         EventKit.Unsubscribe<JObject>("aliPayEvt", OnPaySucess);
         EventKit.Unsubscribe<JObject>("aliPayFailed", OnPayFailed);
+        EventKit.Unsubscribe("OnUpdateInviteCode", OnUpdateInviteCode);
     }
 
     void OnPaySucess(JObject data = null)

@@ -176,7 +176,7 @@ public class PlayerSettingView : TTUIPage
                 // Global.mPlayer is updated before the broadcast, so listeners such as PlayerInfo
                 // read the new values.
                 Global.mPlayer.UpdateDataByKey("sex", sendData["sex"]);
-                Global.mPlayer.UpdateDataByKey("age", sendData["age"]);
+                Global.mPlayer.UpdateDataByKey("age", int.TryParse(m_ageInPut.text, out int age) ? age : 0);
                 Global.mPlayer.UpdateDataByKey("phone", sendData["phone"]);
                 EventKit.Broadcast("updatePlayerInfo", sendData);
                 GoBack();

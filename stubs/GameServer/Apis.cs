@@ -117,8 +117,8 @@ namespace GameServer
             Register("bindCode", (p, d) =>
             {
                 var m = players.Values.FirstOrDefault(x => x.InviteCode == (string)d["code"]);
-                if (p.MasterId != 0) return Err(107);
-                if (m == null) return Err(106);
+                if (p.MasterId != 0) return Err(104);
+                if (m == null) return Err(103);
                 if (m == p) return Err(108);
                 p.MasterId = m.UserId;
                 p.MasterName = m.Name;
@@ -130,7 +130,7 @@ namespace GameServer
             });
             Register("exchangeMoney", (p, d) =>
             {
-                if (p.Money < 10000) return Err(109);
+                if (p.Money < 10000) return Err(105);
                 p.MoneyLog.Insert(0, new JObject { ["type"] = 3, ["operParam"] = "", ["changeNum"] = p.Money, ["time"] = PlayerData.Time(DateTime.Now) });
                 p.Money = 0;
                 return new JObject { ["money"] = 0 };
