@@ -73,6 +73,7 @@ public class GameDetailPop : TTUIPage
         coin_cost = (int)data.GetValue("coin");
 
         RankingList_cur = (JArray)data.GetValue("periodRankingList");
+        RankingList_last = null;
 
         reload(0);
     }
@@ -173,8 +174,8 @@ public class GameDetailPop : TTUIPage
         }
         else
         {
-            // Past winners are requested only once and then kept, so later tab switches reuse the
-            // cached list without a request.
+            // Past winners are requested once per round opened and then kept, so later tab switches
+            // reuse the cached list without a request.
             if(RankingList_last == null)
             {
                 Global.mNetHelper.getLastRankByAwardId((int)((JObject)m_data).GetValue("lipstickID"), (JObject resp) =>

@@ -52,7 +52,7 @@ public class ShowRewardPop : TTUIPage
             }
         }
     }
-    public void onHide()
+    public override void OnHide()
     {
         // Sends the same NextTips event that TohappyGamePop sends on close.
         EventKit.Broadcast("NextTips");
