@@ -30,12 +30,18 @@ namespace StandIn
         {
             List<Action> now;
             lock (gate) { now = new List<Action>(posted); posted.Clear(); }
-            foreach (Action a in now) a();
+            foreach (Action a in now) Guard(a);
         }
 
         internal static bool HasPosted { get { lock (gate) return posted.Count > 0; } }
 
-        internal static void RaiseFrame() { OnFrame?.Invoke(); }
+        internal static void RaiseFrame() { if (OnFrame != null) foreach (Action a in OnFrame.GetInvocationList()) Guard(a); }
+
+        /// <summary>As Unity does, an exception in one callback is logged and the others still run.</summary>
+        static void Guard(Action a)
+        {
+            try { a(); } catch (Exception e) { UnityEngine.Debug.LogError(e); }
+        }
 
         internal static void Clear()
         {
