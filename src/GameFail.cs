@@ -42,6 +42,7 @@ public class GameFail : TTUIPage
         {
             this.SendEndGame();
         }
+        TimersManager.ClearTimer(SendEndGame);
 
         EventKit.Unsubscribe("minuteTimeInfo", OnMinuteTimeInfo);
     }

@@ -164,6 +164,7 @@ public class MainHall : TTUIPage {
 
     private void OnEndPlayGame()
     {
+        mSelectIndex = -1;
         OnBtnClicked(0);
         gameObject.SetActive(true);
     }
