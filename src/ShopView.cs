@@ -182,7 +182,7 @@ public class ShopView : TTUIPage
         if (code == 0 && data["receipt"] != null)
         {
             JObject payinfo = JObject.Parse("{}");
-            payinfo.Add("openId", Global.mPlayer["unionId"]);
+            payinfo.Add("openId", Global.mPlayer["unionid"]);
             // mIapData starts null, so order_id and notify_url must be set on it before a purchase
             // completes.
             payinfo.Add("orderId", mIapData["order_id"]);
