@@ -58,10 +58,10 @@ public static class UIHelper
         return codes;
     }
 
-    // time is seconds since the epoch, shown in UTC like UIUtils.FormatTime.
+    // time is seconds since the epoch, shown in UTC as UIUtils.FormatTime does.
     public static string GetTimeFmt(long time, string format)
     {
-        return new DateTime(1970, 1, 1).AddSeconds(time).ToString(format);
+        return UIUtils.FormatTime((int)time, format);
     }
 
     public static void DoQQShareImg(GameObject node)

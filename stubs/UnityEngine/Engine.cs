@@ -38,9 +38,12 @@ namespace UnityEngine
         internal static GameObject FindActive(GameObject root, string path)
         {
             foreach (GameObject go in Walk(root))
-                if (go.activeInHierarchy && (go.name == path || (path.Contains("/") && PathMatches(go, path)))) return go;
+                if (go.activeInHierarchy && NameMatches(go, path)) return go;
             return null;
         }
+
+        /// <summary>A name, or a "Parent/Child" path that ends at the object.</summary>
+        internal static bool NameMatches(GameObject go, string path) { return go.name == path || (path.Contains("/") && PathMatches(go, path)); }
         internal static bool PathMatches(GameObject go, string path)
         {
             string[] parts = path.Split('/');

@@ -47,7 +47,7 @@ namespace StandIn
         public static void Step()
         {
             var clock = Stopwatch.StartNew();
-            while ((Loop.InFlight > 0 || Loop.HasPosted) && clock.ElapsedMilliseconds < 5000 && !Loop.HasPosted) Thread.Sleep(1);
+            while (Loop.InFlight > 0 && !Loop.HasPosted && clock.ElapsedMilliseconds < 5000) Thread.Sleep(1);
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
             Time.frameCount++;
@@ -96,7 +96,7 @@ namespace StandIn
         {
             var list = new List<GameObject>();
             foreach (GameObject go in Engine.InDrawOrder())
-                if (go.activeInHierarchy && (go.name == name || (name.Contains("/") && Engine.PathMatches(go, name)))) list.Add(go);
+                if (go.activeInHierarchy && Engine.NameMatches(go, name)) list.Add(go);
             return list;
         }
 
