@@ -378,9 +378,9 @@ public class Game : MonoBehaviour
         mIndexDuration += Time.deltaTime;
         if(mIndexDuration >= duration)
         {
-            // There is no wrap-around, so the play config must hold enough segments to cover the
-            // level time. Leftover time past the duration is dropped.
-            mSelectIndex++;
+            // After the last segment play wraps round to the first, since revives can stretch a
+            // level past the time its segments cover. Leftover time past the duration is dropped.
+            mSelectIndex = (mSelectIndex + 1) % mPlayCfg.Count;
             mIndexDuration = 0;
 
             mCurCfg = (JObject)mPlayCfg[mSelectIndex];
@@ -481,6 +481,7 @@ public class Game : MonoBehaviour
     {
         // Play does not start here; it starts in OnSplashFinished after the GameSplash popup.
         mSelectIndex = 0;
+        mIndexDuration = 0;
 
         mPlayCfg = Global.mGameData.GetPlayCfg(mSelectLevel);
         mCurCfg = (JObject)mPlayCfg[mSelectIndex];
@@ -623,6 +624,12 @@ public class Game : MonoBehaviour
                 if (errCode == 0)
                 {
                     Global.mUIMgr.OpenPopUI("GameWin", mLevelOverParams);
+                }
+                else
+                {
+                    // A refused result shows its error and returns to the hall.
+                    UIUtils.showError(errCode);
+                    EventKit.Broadcast("CloseGame");
                 }
             });
         }

@@ -49,6 +49,7 @@ public class GameRelife : TTUIPage
         if((bool)m_params["isUsedLifeCard"])
         {
             Global.mToastMgr.CreatToast("一局最多使用三次复活");
+            return;
         }
 
         string orderId = (string)m_params["orderId"];

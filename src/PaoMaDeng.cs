@@ -90,10 +90,9 @@ public class PaoMaDeng : MonoBehaviour
                 //重置到最右边开始
                 mPaoMadengText.rectTransform.localPosition = pos;
                 //移动
-                mPaoMadengText.rectTransform.DOLocalMoveX(-distance, duration).SetEase(Ease.Linear);
+                mPaoMadengText.rectTransform.DOLocalMoveX(begin_X - distance, duration).SetEase(Ease.Linear);
 
-                // The target is -distance in local X, so starting from 300 the text travels 300 +
-                // distance.
+                // The target is begin_X - distance in local X, so the text travels distance.
                 yield return new WaitForSeconds(duration);
             }
 

@@ -71,6 +71,7 @@ public class StartGameView : TTUIPage
         UIUtils.UpdateImage(gameObject, "Image_detail", (string)mParams["img"]);
         if(Global.mInstance.mMinuteCardTime > 0)
         {
+            UpdateDetail();
             OnMinuteTimeInfo();
         }else
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -121,6 +122,41 @@ public class KnifeGameTests
 
         game.Do("click Panel_Win/Button_skip", "wait 1");
         AssertBackInHall(game);
+    }
+
+    [Fact]
+    public void A_win_the_server_refuses_shows_its_error_and_returns_to_the_hall()
+    {
+        using var game = new GameSession();
+        Start(game, "Game_Item1");
+        ClearLevel(game, 1);
+        ClearLevel(game, 2);
+        // The server has closed the run already (reported lost), so it refuses the win.
+        object play = Shown(game, "Panel_Game(Clone)")[0].GetComponent("Game");
+        var start = (Newtonsoft.Json.Linq.JObject)game.Type("Game").GetField("mSceneParams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(play);
+        game.Static("Global", "mNetHelper").ResEndGame((string)start["orderId"], "", 0, null);
+        for (int k = 0; k < 10; k++) Throw(game);
+        game.Do("wait 1.5");
+        string screen = game.Show();
+        Assert.Contains("AlertPop", screen);
+        Assert.DoesNotContain("Panel_Win", screen);
+        AssertBackInHall(game);
+        Assert.Equal(3, ((Newtonsoft.Json.Linq.JObject)game.ServerPlayer().Prizes).Count);
+    }
+
+    [Fact]
+    public void The_plate_turns_on_after_its_last_segment()
+    {
+        using var game = new GameSession();
+        SignIn(game);
+        // Segments that cover only the first seconds of a level: play starts over at the first.
+        var segments = (Newtonsoft.Json.Linq.JArray)game.Static("Global", "mGameData").GetData("playCfg");
+        foreach (var segment in segments.Where(s => (int?)s["duration"] == 120).ToArray()) segment.Remove();
+        string output = game.Do("click Game_Item1", "wait 1", "click Button_start", "wait 2", "click Panel_GameGuide/Button_Close", "wait 8");
+        Assert.DoesNotContain("[error]", output);
+        float z = Z(Shown(game, "plate_item")[0]);
+        game.Do("wait 1.2");
+        Assert.NotEqual(z, Z(Shown(game, "plate_item")[0]));
     }
 
     [Fact]

@@ -70,6 +70,9 @@ public class ShopTests
         game.Do("wait 2", "click Panel_TimeCard/Button_Close", "wait 1");
         Assert.Contains("Text_cost \"09:56\"", game.Show());
         Assert.Equal(0, (int)game.ServerPlayer().MinuteCards);
+        // A card of 500 coins or less still offers the free play while the countdown runs.
+        game.Do("click Panel_StartGame/Button_Close", "click Game_Item1", "wait 1");
+        Assert.Contains("Text_cost \"可免费1次\"", game.Show());
     }
 
     [Fact]
