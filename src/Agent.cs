@@ -280,8 +280,8 @@ public class Agent : TTUIPage
         Global.mHttpUtil.Post_Backend(url, reqData, (ret, resp) =>
         {
             // Here "data" is a JSON-encoded string rather than an array, and it is parsed further
-            // down.
-            resp["data"] = resp["data"] == null ? string.Empty : resp["data"];
+            // down; a missing one is an empty list.
+            resp["data"] = resp["data"] == null ? "[]" : resp["data"];
 
             var go = gameObject.GetChildByName("view_tixian");
 
@@ -331,7 +331,7 @@ public class Agent : TTUIPage
         Global.mHttpUtil.Post_Backend(url, reqData, (ret, resp) =>
         {
             // As with withdrawals, "data" is a JSON string that is parsed below.
-            resp["data"] = resp["data"] == null ? string.Empty : resp["data"];
+            resp["data"] = resp["data"] == null ? "[]" : resp["data"];
 
             var go = gameObject.GetChildByName("view_team");
             go.SetActive(true);

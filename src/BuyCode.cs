@@ -101,7 +101,7 @@ public class BuyCode : PribeZa.UI.TTUIPage
                 resp.Add("itemLocalData", mItemLocalData);
                 // BuySuccess compares this requested count with the server's changeNum to tell a
                 // partial purchase.
-                resp.Add("BuyNum", mNums[mSelectIndex]);
+                resp.Add("BuyNum", d["changeNum"]);
                 Global.mUIMgr.OpenPopUI("BuySuccess", resp);
                 // Tells the main Duobao list to refetch the current periods.
                 EventKit.Broadcast("OnUpdateCode", JArray.Parse("[]"));

@@ -95,7 +95,7 @@ public class BuySuccess : PribeZa.UI.TTUIPage
         string nameStr = $"    <color=#979797>夺宝商品：</color><color=#262626>{(string) itemLocalData["name_title"]}</color>";
         string qihaoStr = $"    <color=#979797>夺宝期号：</color><color=#262626>{temp["periodId"]}</color>";
         string timeStr =
-            $"    <color=#979797>购买时间：</color><color=#262626>{UIHelper.GetTimeFmt((long)temp["time"], "yyyy-MM-dd hh:mm:ss")}</color>";
+            $"    <color=#979797>购买时间：</color><color=#262626>{UIHelper.GetTimeFmt((long)temp["time"], "yyyy-MM-dd HH:mm:ss")}</color>";
         string codesStr = $"    <color=#979797>夺宝数   ：</color><color=#262626>{temp["changeNum"]}</color>";
         string remainStr = $"    <color=#979797>剩余积分：</color><color=#262626>{Global.mPlayer["score"]}</color>";
         // Shows the count held before the reply; the reply handler below rewrites it.

@@ -93,10 +93,11 @@ public class ConvertView : TTUIPage {
         SelectView(0);
     }
 
-    void OnData(JArray data)
+    void OnData(int type, JArray data)
     {
-        // Data is routed by mCurType: 1 fills score history, 2 fills exchange history.
-        if (mCurType == 1)
+        // Data is routed by the type it was asked for: 1 fills score history, 2 fills exchange
+        // history.
+        if (type == 1)
         {
             mScoreListData = data;
             mScoreHistoryList.SetListItemCount(mScoreListData.Count);
@@ -112,7 +113,8 @@ public class ConvertView : TTUIPage {
         int selectIndex = (int)index;
         mCurType = selectIndex + 1;
         // A request is sent on every tab press, including the current tab, so the list refreshes.
-        Global.mNetHelper.GetExchangeHistory(mCurType, OnData);
+        int type = mCurType;
+        Global.mNetHelper.GetExchangeHistory(mCurType, data => OnData(type, data));
         // Button names are 1-based: i = 0 styles "Button1" and i = 1 styles "Button2".
         for (int i = 0; i <= 1; i++)
         {

@@ -61,9 +61,10 @@ public class ItemDetail : TTUIPage
         // Each time the page opens, it starts on the current-period buyers tab.
         mSelectIndex = 1;
         base.OnEnter();
-        // Empties the object shown last time before taking the new one from m_data.
+        // Empties the copy shown last time before taking a copy of the new one from m_data, so the
+        // caller's object stays whole.
         mItemDetail.RemoveAll();
-        mItemDetail = m_data as JObject;
+        mItemDetail = (JObject)(m_data as JObject).DeepClone();
         // Scrolls the main content back to the top on every open.
         UIUtils.GetChildByName(gameObject, "Content_main").transform.localPosition = new Vector3(0, 0, 0);
 
@@ -125,7 +126,7 @@ public class ItemDetail : TTUIPage
         // added. For example, 86400 gives 1970-01-02 local.
         System.DateTime startDate = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         System.DateTime d = startDate.AddSeconds(time);
-        UIUtils.UpdateText(itemObj, "Text_time", d.ToString("yyyy-MM-dd hh:mm:ss"));
+        UIUtils.UpdateText(itemObj, "Text_time", d.ToString("yyyy-MM-dd HH:mm:ss"));
 
         Image imgHead = UIUtils.GetUI<Image>(itemObj, "Image_Head");
         Global.mAsyncImgLoader.SetAsyncImage(head, imgHead, false);

@@ -73,7 +73,7 @@ public class MyDBRecord : TTUIPage
         UIUtils.UpdateText(itemObj, "Text_name", (string)oneData["name_title"]);
         UIUtils.UpdateText(itemObj, "Text_qihao", "期号:" + itemData["pi"]);
         // An et of 0 means not yet drawn, shown as in progress.
-        string endTime = (long)itemData["et"] == 0 ? "进行中" : d.ToString("yyyy-MM-dd hh:mm:ss");
+        string endTime = (long)itemData["et"] == 0 ? "进行中" : d.ToString("yyyy-MM-dd HH:mm:ss");
         UIUtils.UpdateText(itemObj, "Text_time", "开奖时间:" + endTime);
         UIUtils.UpdateText(itemObj, "Text_num", "购买数量:" + itemData["tn"]);
         // List items are pooled and reused, so the arrow and number text are hidden before the
@@ -106,6 +106,7 @@ public class MyDBRecord : TTUIPage
                 UIUtils.GetUI<Text>(itemObj, "Text_status").color = new Color((float)151 / 255, (float)151 / 255, (float)151 / 255);
                 UIUtils.GetUI<Text>(itemObj, "Text_other_num").color = new Color((float)151 / 255, (float)151 / 255, (float)151 / 255);
                 UIUtils.GetChildByName(itemObj, "Text_other_num").SetActive(true);
+                UIUtils.GetChildByName(itemObj, "Text_winner_detail").SetActive(true);
                 break;
         }
         UIUtils.AddBtnCallback(itemObj, "Button_detail", (object obj)=> {
@@ -120,6 +121,7 @@ public class MyDBRecord : TTUIPage
         // A missing or zero ticket count hides the code button.
         if (itemData["tn"] != null && (int)itemData["tn"] > 0)
         {
+            UIUtils.GetChildByName(itemObj, "Button_code").SetActive(true);
             UIUtils.AddBtnCallback(itemObj, "Button_code", (object obj) => {
                 JObject obj1 = JObject.Parse("{}");
                 obj1.Add("periodId", itemData["pi"]);

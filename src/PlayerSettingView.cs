@@ -20,7 +20,8 @@ public class PlayerSettingView : TTUIPage
     InputField m_phoneInPut;
     InputField m_verifycodeInPut;
     /// <summary>
-    /// True when the phone input differed from the working copy's phone at the last UpdateDetail.
+    /// True when the phone input differed from the working copy's phone at the last UpdateDetail
+    /// or phone edit.
     /// </summary>
     Boolean mIsChangePhone = false;
     /// <summary>
@@ -55,6 +56,7 @@ public class PlayerSettingView : TTUIPage
             // The code row is shown whenever the typed phone differs from the working copy's
             // phone.
             UIUtils.GetChildByName(gameObject, "Item_verifycode").SetActive(!origStr.Equals(text));
+            mIsChangePhone = !origStr.Equals(text);
         });
     }
 
@@ -119,8 +121,12 @@ public class PlayerSettingView : TTUIPage
             m_ageInPut.text = "" + (Int32)Global.mPlayer["age"];
         }
 
-        // With mCodeTime at 0 or less, this only restores the normal code button.
-        TTUIRoot.Instance.StartCoroutine(CountDown());
+        // With mCodeTime at 0 or less, this only restores the normal code button. A running
+        // countdown goes on by itself.
+        if (mCodeTime <= 0)
+        {
+            TTUIRoot.Instance.StartCoroutine(CountDown());
+        }
     }
 
 

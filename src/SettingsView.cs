@@ -61,14 +61,13 @@ public class SettingsView : TTUIPage
         GameObject switchImg = UIUtils.GetChildByName(gameObject, "Image_SwitchImg");
         if (isOpen)
         {
-            // The knob sits at x = 20 when on and -20 when off. y and z are taken from the page's
-            // own transform.
-            switchImg.transform.localPosition = new Vector3(20.0f, transform.localPosition.y, transform.localPosition.z);
+            // The knob sits at x = 20 when on and -20 when off. y and z stay the knob's own.
+            switchImg.transform.localPosition = new Vector3(20.0f, switchImg.transform.localPosition.y, switchImg.transform.localPosition.z);
             UIUtils.UpdateImage(gameObject, "Image_Switchbg", "Textures/common/com_switch_open");
         }
         else
         {
-            switchImg.transform.localPosition = new Vector3(-20.0f, transform.localPosition.y, transform.localPosition.z);
+            switchImg.transform.localPosition = new Vector3(-20.0f, switchImg.transform.localPosition.y, switchImg.transform.localPosition.z);
             UIUtils.UpdateImage(gameObject, "Image_Switchbg", "Textures/common/com_switch_off");
         }
     }

@@ -60,7 +60,7 @@ public class ShareTips : TTUIPage
         // to 0.05.
         float time = 0.3f;
         Image image_tips = UIUtils.GetUI<Image>(gameObject, "Image_share");
-        Vector3 oldPos = image_tips.rectTransform.position;
+        Vector3 oldPos = image_tips.rectTransform.localPosition;
         Vector2 newPos = new Vector2(oldPos.x - 600, oldPos.y - 100);
         image_tips.rectTransform.DOLocalMove(newPos, time);
         image_tips.rectTransform.DOBlendableScaleBy(new Vector2(-0.95f, -0.95f), time);

@@ -76,14 +76,14 @@ public class WinnerListPop : TTUIPage
             backTohall();
         });
 
-        // A failed reply or a missing endPeriodList keeps the previous count. The array is stored
-        // so OnGetItemByIndex can index into it.
+        // A failed reply or a missing endPeriodList keeps the previous list and count. The array is
+        // stored so OnGetItemByIndex can index into it.
         Global.mNetHelper.getWinnerList((resp) =>
         {
             int errorCode = (int)resp["errorCode"];
             if (errorCode == 0)
             {
-                endPeriodList = (JArray)resp["endPeriodList"];
+                endPeriodList = (JArray)resp["endPeriodList"] ?? endPeriodList;
                 if (endPeriodList != null)
                 {
                     mLoopListView.SetListItemCount(endPeriodList.Count);

@@ -91,8 +91,10 @@ public class PlayerTests
         string sent = game.Do("type InputField_phone 13900001111", "click Button_verifycode", "click Button_verifycode");
         Shows(game, Toast("稍后再次请求验证码！"));
         string code = Regex.Match(sent, @"\[sms\] 13900001111 (\d{4})").Groups[1].Value;
-        // The code is checked on the client once the page has redrawn with the changed phone (here by the sex pop-up).
-        game.Do("click Button_gender", "click Button_Close", "type InputField_verifycode 12", "click Button_confrim");
+        // A changed phone needs its code: none, then a short one, is refused on the client.
+        Assert.DoesNotContain("phone_valid", game.Do("click Button_confrim", "wait 0.5"));
+        Shows(game, Toast("验证码中只能包含数字"));
+        game.Do("type InputField_verifycode 12", "click Button_confrim");
         Shows(game, Toast("验证码中只能包含数字"));
         game.Do("type InputField_verifycode " + (code == "0000" ? "1111" : "0000"), "click Button_confrim", "wait 0.5");
         Shows(game, Toast("验证码错误"));
