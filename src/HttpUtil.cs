@@ -326,9 +326,9 @@ public class HttpUtil
                 case HTTPRequestStates.Finished:
                 if (response.IsSuccess)
                 {
-                        // Only status 200 counts as success, and the callback then gets null.
-                        // Other 2xx codes, such as 204, end without invoking the callback.
-                        if (response.StatusCode == 200) {
+                        // Any 2xx status, such as 200 or 204, counts as success, and the callback
+                        // then gets null.
+                        if (response.StatusCode < 300) {
                             Debuger.Log("数据提交成功");
                             callback(0, null);
                         }

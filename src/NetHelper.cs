@@ -415,7 +415,7 @@ public class NetHelper {
 		var data = JObject.Parse("{}");
 		data.Add("playingId", playingId);
 		data.Add("score", score);
-		int timestamp = Mathf.FloorToInt((float)(UIUtils.GetTimestamp()/1000));
+		int timestamp = (int)(UIUtils.GetTimestamp()/1000);
 		data.Add("time", timestamp);
 		string rawStr = string.Format("playingId{0}score{1}seed{2}time{3}SIGN_SALT_PLACEHOLDER", playingId, score, Global.mPlayer.GetValue("seed"), timestamp);
 		string sign = UIUtils.Md5Sum(rawStr);
@@ -505,7 +505,7 @@ public class NetHelper {
 		var data = JObject.Parse("{}");
 		data.Add("playingId", playingId);
 		data.Add("score", score);
-		int timestamp = Mathf.FloorToInt((float)(UIUtils.GetTimestamp()/1000));
+		int timestamp = (int)(UIUtils.GetTimestamp()/1000);
 		data.Add("time", timestamp);
 		string rawStr = string.Format("playingId{0}score{1}seed{2}time{3}SIGN_SALT_PLACEHOLDER", playingId, score, Global.mPlayer.GetValue("seed"), timestamp);
 		string sign = UIUtils.Md5Sum(rawStr);
@@ -586,7 +586,7 @@ public class NetHelper {
 		string uri = GetUrl("eliminationAddTime");
 		var data = JObject.Parse("{}");
 		data.Add("playingId", playingId);
-		int timestamp = Mathf.FloorToInt((float)(UIUtils.GetTimestamp()/1000));
+		int timestamp = (int)(UIUtils.GetTimestamp()/1000);
 		data.Add("time", timestamp);
 		string rawStr = string.Format("playingId{0}seed{1}time{2}SIGN_SALT_PLACEHOLDER", playingId, Global.mPlayer.GetValue("seed"), timestamp);
 		string sign = UIUtils.Md5Sum(rawStr);

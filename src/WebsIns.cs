@@ -100,9 +100,9 @@ public class WebsIns
 
     private void OnError(WebSocket ws, Exception ex)
     {
-        string errorMsg = string.Empty;
-        // Response is null when no HTTP reply arrived, so the logged message is then empty and ex
-        // is not logged.
+        string errorMsg = ex != null ? ex.Message : string.Empty;
+        // Response is null when no HTTP reply arrived, and the exception's message is logged
+        // instead.
         if (ws.InternalRequest.Response != null)
         {
             errorMsg = string.Format("Status Code from Server: {0} and Message: {1}",

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using PribeZa.UI;
@@ -113,5 +115,17 @@ public class FrameworkTests
         }
         Assert.Equal(40, (int)data.GetLevelData(1)["totalTime"]);
         Assert.Null(data.GetLevelData(9));
+    }
+
+    [Fact]
+    public void AsyncImgLoader_saves_no_picture_that_failed_to_load()
+    {
+        using var game = new GameSession();
+        StartTests.SignIn(game);
+        dynamic icon = ((IEnumerable)game.Type("StandIn.Host").GetMethod("FindShown").Invoke(null, new object[] { "Image_icon" })).Cast<dynamic>().First();
+        string url = (string)game.Static("Global", "mCfg").ResUrl + "/missing.txt";
+        game.Static("Global", "mAsyncImgLoader").SetAsyncImage(url, icon.GetComponent("Image"), true, null);
+        game.Do("wait 0.5");
+        Assert.Empty(Directory.GetFiles(Path.Combine(game.DataPath, "ImageCache")));
     }
 }

@@ -70,9 +70,12 @@ namespace PribeZa.UI
             WWW www = new WWW(url);
             yield return www;
             Texture2D tex2d = www.texture;
+            string error = www.error;
+            www.Dispose();
 
-            // Without isSave nothing is written, so the next call downloads again.
-            if (isSave)
+            // Without isSave, or when the download failed, nothing is written, so the next call
+            // downloads again.
+            if (isSave && string.IsNullOrEmpty(error))
             {
                 byte[] bytes = tex2d.EncodeToPNG();
                 File.WriteAllBytes(path + url.GetHashCode(), bytes);
@@ -96,6 +99,7 @@ namespace PribeZa.UI
             yield return www;
 
             Texture2D texture = www.texture;
+            www.Dispose();
             Sprite m_sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
             image.sprite = m_sprite;
             myWXPic = m_sprite;

@@ -60,6 +60,7 @@ namespace PribeZa.UI
             // Every capture overwrites the same file, so the callback must use it before the next
             // capture.
             File.WriteAllBytes(m_savedPath, tex.EncodeToPNG());
+            Destroy(tex);
 
             Debug.Log(" path : " + m_savedPath);
 
