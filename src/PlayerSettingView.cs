@@ -55,8 +55,8 @@ public class PlayerSettingView : TTUIPage
             String origStr = (String)mPlayerInfo["phone"];
             // The code row is shown whenever the typed phone differs from the working copy's
             // phone.
-            UIUtils.GetChildByName(gameObject, "Item_verifycode").SetActive(!origStr.Equals(text));
             mIsChangePhone = !origStr.Equals(text);
+            UIUtils.GetChildByName(gameObject, "Item_verifycode").SetActive(mIsChangePhone);
         });
     }
 

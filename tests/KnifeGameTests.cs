@@ -148,12 +148,11 @@ public class KnifeGameTests
     public void The_plate_turns_on_after_its_last_segment()
     {
         using var game = new GameSession();
-        SignIn(game);
         // Segments that cover only the first seconds of a level: play starts over at the first.
         var segments = (Newtonsoft.Json.Linq.JArray)game.Static("Global", "mGameData").GetData("playCfg");
         foreach (var segment in segments.Where(s => (int?)s["duration"] == 120).ToArray()) segment.Remove();
-        string output = game.Do("click Game_Item1", "wait 1", "click Button_start", "wait 2", "click Panel_GameGuide/Button_Close", "wait 8");
-        Assert.DoesNotContain("[error]", output);
+        Start(game, "Game_Item1");
+        Assert.DoesNotContain("[error]", game.Do("wait 8"));
         float z = Z(Shown(game, "plate_item")[0]);
         game.Do("wait 1.2");
         Assert.NotEqual(z, Z(Shown(game, "plate_item")[0]));
