@@ -81,7 +81,7 @@ public class Agent : TTUIPage
         // Payment results arrive as events from the native pay call made in DoPayAgent.
         EventKit.Subscribe<JObject>("aliPayEvt", OnPaySucess);
         EventKit.Subscribe<JObject>("aliPayFailed", OnPayFailed);
-        Global.mNetHelper.GetUpserInfo(null);
+        Global.mNetHelper.GetUserInfo(null);
     }
 
     void InitView()
@@ -116,7 +116,7 @@ public class Agent : TTUIPage
     {
         // Marks the cached player as an agent locally, so InitView switches to the agent views
         // without waiting for a refresh.
-        Global.mPlayer["agent"] = (JToken)1;
+        Global.mPlayer["agent"] = 1;
         this.mIsAgent = true;
         this.gameObject.GetChildByName("pay_agent").SetActive(false);
         Global.mToastMgr.CreatToast("支付成功!");
@@ -252,12 +252,12 @@ public class Agent : TTUIPage
         JObject itemData = mYongJinListData[index] as JObject;
         // "operParam" decodes to "id|name". Without a '|', the ID and name texts keep their
         // previous values.
-        var name_base64 = Global.mHttpUtil.Base64Decode((string)itemData["operParam"]);
-        var sv = name_base64.Split('|');
-        if (sv.Length > 1)
+        var idAndName = Global.mHttpUtil.Base64Decode((string)itemData["operParam"]);
+        var parts = idAndName.Split('|');
+        if (parts.Length > 1)
         {
-            item.gameObject.UpdateText("Text_ID", sv[0]);
-            item.gameObject.UpdateText("Text_name", sv[1]);
+            item.gameObject.UpdateText("Text_ID", parts[0]);
+            item.gameObject.UpdateText("Text_name", parts[1]);
         }
         string money = ((int)itemData["changeNum"] / 1000.0f).ToString("F");
         item.gameObject.UpdateText("Text_money", money + "元");

@@ -24,7 +24,7 @@ public class AlertPop : MonoBehaviour
         addToScene();
     }
 
-    public void getErrorCode(int code)
+    public void showErrorCode(int code)
     {
         if (null == mErrorTips)
         {
@@ -32,13 +32,13 @@ public class AlertPop : MonoBehaviour
             // The file must be a JSON array whose first element is an object mapping code strings
             // to messages.
             mErrorTips = new Dictionary<int, string>();
-            var jsonStr = Resources.Load("config/define/errorcode") as TextAsset;
-            var errorJson = JArray.Parse(jsonStr.ToString())[0];
+            var jsonAsset = Resources.Load("config/define/errorcode") as TextAsset;
+            var errorJson = JArray.Parse(jsonAsset.ToString())[0];
             foreach (JToken item in errorJson)
             {
-                var tmp = item as JProperty;
+                var property = item as JProperty;
                 // int.Parse throws if a key is not an integer.
-                mErrorTips.Add(int.Parse(tmp.Name), (string)tmp.Value);
+                mErrorTips.Add(int.Parse(property.Name), (string)property.Value);
             }
         }
         if (mErrorTips.ContainsKey(code))
@@ -56,8 +56,8 @@ public class AlertPop : MonoBehaviour
     private void addToScene()
     {
         Scene activeScene = SceneManager.GetActiveScene();
-        GameObject[] obj = activeScene.GetRootGameObjects();
-        foreach (GameObject item in obj)
+        GameObject[] rootObjects = activeScene.GetRootGameObjects();
+        foreach (GameObject item in rootObjects)
         {
             // The alert is attached under each root named "UIRoot", then centred at unit scale.
             if (item.name == "UIRoot")

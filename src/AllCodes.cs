@@ -41,7 +41,7 @@ public class AllCodes : TTUIPage
         mItemTotalCount = mDataList.Count;
         // Rows are the code count divided by 3, rounded up: 7 codes give 2 full rows plus 1 for
         // the remainder, so 3 rows, the last holding one code.
-        int len = Convert.ToInt32(mItemTotalCount / mItemCountPerRow);
+        int len = mItemTotalCount / mItemCountPerRow;
         if (mItemTotalCount % mItemCountPerRow > 0)
         {
             len++;

@@ -45,8 +45,8 @@ public class BuyCode : PribeZa.UI.TTUIPage
             $"<size=40>{(string) mItemLocalData["code_price"]}</size>积分=1夺宝码");
 
         // Codes left in this period are the total issued minus those sold.
-        int temp = ((int) mItemDetail["totalTicketNum"] - (int) mItemDetail["soldTicketNum"]);
-        UIUtils.UpdateText(gameObject, "Text_remine_code", $"剩余{temp}个夺宝码");
+        int remainCodes = ((int) mItemDetail["totalTicketNum"] - (int) mItemDetail["soldTicketNum"]);
+        UIUtils.UpdateText(gameObject, "Text_remine_code", $"剩余{remainCodes}个夺宝码");
         UIUtils.UpdateImage(gameObject, "Image_item", (string) mItemLocalData["img"]);
         UpdateSelect(1);
     }
@@ -87,10 +87,10 @@ public class BuyCode : PribeZa.UI.TTUIPage
             return;
         }
 
-        var d = JObject.Parse("{}");
-        d.Add("treasureId", mItemDetail["id"]);
-        d.Add("changeNum", mNums[mSelectIndex]);
-        Global.mNetHelper.DoCommonRes("lotteryBuyTicket", d, resp =>
+        var msgData = JObject.Parse("{}");
+        msgData.Add("treasureId", mItemDetail["id"]);
+        msgData.Add("changeNum", mNums[mSelectIndex]);
+        Global.mNetHelper.DoCommonRes("lotteryBuyTicket", msgData, resp =>
         {
             var errCode = (int) resp["errorCode"];
             if (errCode == 0)
@@ -101,7 +101,7 @@ public class BuyCode : PribeZa.UI.TTUIPage
                 resp.Add("itemLocalData", mItemLocalData);
                 // BuySuccess compares this requested count with the server's changeNum to tell a
                 // partial purchase.
-                resp.Add("BuyNum", d["changeNum"]);
+                resp.Add("BuyNum", msgData["changeNum"]);
                 Global.mUIMgr.OpenPopUI("BuySuccess", resp);
                 // Tells the main Duobao list to refetch the current periods.
                 EventKit.Broadcast("OnUpdateCode", JArray.Parse("[]"));

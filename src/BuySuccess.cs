@@ -47,8 +47,8 @@ public class BuySuccess : PribeZa.UI.TTUIPage
     void OnCLoseClicked()
     {
         // m_data is the purchase reply from BuyCode, with itemLocalData and BuyNum added there.
-        var temp = (JObject) m_data;
-        var itemLocalData = (JObject) temp["itemLocalData"];
+        var buyResp = (JObject) m_data;
+        var itemLocalData = (JObject) buyResp["itemLocalData"];
         JObject msgData = JObject.Parse("{}");
         msgData.Add("treasureId", itemLocalData["id"]);
         Global.mNetHelper.DoCommonRes("lotteryCurTreasureDetail", msgData, resp =>
@@ -88,15 +88,15 @@ public class BuySuccess : PribeZa.UI.TTUIPage
     public override void OnEnter()
     {
         base.OnEnter();
-        var temp = (JObject) m_data;
-        Debuger.Log($"itemData   {temp}");
-        var itemLocalData = (JObject) temp["itemLocalData"];
+        var buyResp = (JObject) m_data;
+        Debuger.Log($"itemData   {buyResp}");
+        var itemLocalData = (JObject) buyResp["itemLocalData"];
 
         string nameStr = $"    <color=#979797>夺宝商品：</color><color=#262626>{(string) itemLocalData["name_title"]}</color>";
-        string qihaoStr = $"    <color=#979797>夺宝期号：</color><color=#262626>{temp["periodId"]}</color>";
+        string qihaoStr = $"    <color=#979797>夺宝期号：</color><color=#262626>{buyResp["periodId"]}</color>";
         string timeStr =
-            $"    <color=#979797>购买时间：</color><color=#262626>{UIHelper.GetTimeFmt((long)temp["time"], "yyyy-MM-dd HH:mm:ss")}</color>";
-        string codesStr = $"    <color=#979797>夺宝数   ：</color><color=#262626>{temp["changeNum"]}</color>";
+            $"    <color=#979797>购买时间：</color><color=#262626>{UIHelper.GetTimeFmt((long)buyResp["time"], "yyyy-MM-dd HH:mm:ss")}</color>";
+        string codesStr = $"    <color=#979797>夺宝数   ：</color><color=#262626>{buyResp["changeNum"]}</color>";
         string remainStr = $"    <color=#979797>剩余积分：</color><color=#262626>{Global.mPlayer["score"]}</color>";
         // Shows the count held before the reply; the reply handler below rewrites it.
         string hejiStr = $"    <color=#979797>合计：</color><color=#FF7F00>{mAllCodes.Count}</color>";
@@ -108,7 +108,7 @@ public class BuySuccess : PribeZa.UI.TTUIPage
         UIUtils.UpdateText(gameObject, "Text_heji_value", hejiStr);
 
         var msgData = JObject.Parse("{}");
-        msgData.Add("periodId", temp["periodId"]);
+        msgData.Add("periodId", buyResp["periodId"]);
         Global.mNetHelper.DoCommonRes("lotteryPeriodIdUserCodes", msgData, resp =>
         {
             var errCode = (int) resp["errorCode"];
@@ -127,7 +127,7 @@ public class BuySuccess : PribeZa.UI.TTUIPage
         });
         // BuyNum is what was asked for, changeNum what the server sold; they differ when fewer
         // codes were left, and the toast says the surplus points were returned.
-        if ((int) temp["BuyNum"] != (int) temp["changeNum"])
+        if ((int) buyResp["BuyNum"] != (int) buyResp["changeNum"])
         {
             Global.mToastMgr.CreatToast("已购买剩余夺宝码，多余积分已退回账户！");
         }

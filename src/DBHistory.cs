@@ -44,7 +44,7 @@ public class DBHistory : TTUIPage
         UIUtils.GetChildByName(gameObject, "Image_nodata").SetActive(mDataList.Count == 0);
         mItemTotalCount = mDataList.Count;
         // Two periods per row: 5 finished periods give 2 rows plus 1 for the remainder, 3 in all.
-        int len = Convert.ToInt32(mItemTotalCount / mItemCountPerRow);
+        int len = mItemTotalCount / mItemCountPerRow;
         if (mItemTotalCount % mItemCountPerRow > 0)
         {
             len++;
@@ -93,9 +93,9 @@ public class DBHistory : TTUIPage
 
         // Name and image come from local data keyed by id; the server row supplies only pi, wn and
         // wc.
-        var tempJson = UIHelper.GetOneWinData((string) itemData["id"]);
-        UIUtils.UpdateImage(itemObj, "Image_item", (string) tempJson["img"]);
-        UIUtils.UpdateText(itemObj, "Text_name", (string) tempJson["name_title"]);
+        var oneWinData = UIHelper.GetOneWinData((string) itemData["id"]);
+        UIUtils.UpdateImage(itemObj, "Image_item", (string) oneWinData["img"]);
+        UIUtils.UpdateText(itemObj, "Text_name", (string) oneWinData["name_title"]);
         UIUtils.UpdateText(itemObj, "Text_qihao", "期号:" + itemData["pi"]);
         UIUtils.UpdateText(itemObj, "Text_winner_detail", "获奖用户:" + (string) itemData["wn"]);
         UIUtils.UpdateText(itemObj, "Text_other_num", "获奖号码:" + itemData["wc"]);

@@ -27,14 +27,14 @@ public class DBWinDetail : PribeZa.UI.TTUIPage
         base.OnEnter();
         var data = (JObject) m_data;
 
-        var tempArr = (JArray) data["winInfo"];
+        var winInfo = (JArray) data["winInfo"];
         // Only the first winInfo entry is shown; winInfo must hold at least one entry.
-        JObject tempWin = (JObject) tempArr[0];
+        JObject firstWin = (JObject) winInfo[0];
         // Name and image come from local data keyed by the win's id, not from the reply.
-        var itemJson = UIHelper.GetOneWinData((string) tempWin["id"]);
+        var itemJson = UIHelper.GetOneWinData((string) firstWin["id"]);
 
-        UIUtils.UpdateText(gameObject, "Text_qihao", "期号：" + (string) tempWin["pi"]);
-        UIUtils.UpdateText(gameObject, "Text_code", "中奖号码：" + (string) tempWin["wc"]);
+        UIUtils.UpdateText(gameObject, "Text_qihao", "期号：" + (string) firstWin["pi"]);
+        UIUtils.UpdateText(gameObject, "Text_code", "中奖号码：" + (string) firstWin["wc"]);
         UIUtils.UpdateText(gameObject, "Text_name", (string) itemJson["name_title"]);
         UIUtils.UpdateImage(gameObject, "Image_item", (string) itemJson["img"]);
     }

@@ -49,7 +49,7 @@ public class Duobao : PribeZa.UI.TTUIPage
                 {
                     // Error replies are dropped without a toast; a missing participationRecord
                     // becomes an empty array before MyDBRecord opens.
-                    var errCode = (int) ((JObject) resp)["errorCode"];
+                    var errCode = (int) resp["errorCode"];
                     if (errCode != 0)
                     {
                         return;
@@ -69,7 +69,7 @@ public class Duobao : PribeZa.UI.TTUIPage
                 {
                     // Same handling for history: errors are dropped, and a missing endPeriodList
                     // becomes empty for DBHistory.
-                    var errCode = (int) ((JObject) resp)["errorCode"];
+                    var errCode = (int) resp["errorCode"];
                     if (errCode != 0)
                     {
                         return;
@@ -95,7 +95,7 @@ public class Duobao : PribeZa.UI.TTUIPage
 
         // Checked for null first so the bool cast runs only when the key exists. The flag is
         // cleared before the request, so the win notice opens once per flag set.
-        if ((object) Global.mPlayer["lotteryWin"] != null && (bool) Global.mPlayer["lotteryWin"])
+        if (Global.mPlayer["lotteryWin"] != null && (bool) Global.mPlayer["lotteryWin"])
         {
             Global.mPlayer["lotteryWin"] = false;
             Global.mNetHelper.DoCommonRes("lotteryWinInfo", JObject.Parse("{}"), resp =>
@@ -134,13 +134,13 @@ public class Duobao : PribeZa.UI.TTUIPage
                 if (errCode == 0)
                 {
                     // A missing curPeriodList gives an empty list rather than a null one.
-                    var tem = (JArray) resp["curPeriodList"];
-                    if (tem == null)
+                    var curPeriodList = (JArray) resp["curPeriodList"];
+                    if (curPeriodList == null)
                     {
-                        tem = JArray.Parse("[]");
+                        curPeriodList = JArray.Parse("[]");
                     }
 
-                    mItemsData = tem;
+                    mItemsData = curPeriodList;
                     UpdateList();
                 }
             });

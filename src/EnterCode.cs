@@ -29,7 +29,7 @@ public class EnterCode : TTUIPage
         base.OnEnter();
         mCodeInput.text = string.Empty;
     }
-    void OnConfirmCode(string a)
+    void OnConfirmCode(string text)
     {
         // Only empty input is rejected here. Invalid input is cleared so the player starts over.
         var isValid = CheckCodeValid(mCodeInput.text, 7);
@@ -46,7 +46,7 @@ public class EnterCode : TTUIPage
             {
                 Global.mToastMgr.CreatToast("绑定成功！");
                 Global.mPlayer.UpdateData(resp);
-                Global.mNetHelper.GetUpserInfo(null);
+                Global.mNetHelper.GetUserInfo(null);
                 // The broadcast lets Agent hide its invite button once masterId is set.
                 EventKit.Broadcast("OnUpdateInviteCode");
                 GoBack();

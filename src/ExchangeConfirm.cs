@@ -84,8 +84,8 @@ public class ExchangeConfirm : TTUIPage
 
         mItemTotalCount = mShowData.Count;
         // Rows needed for two items per row, rounded up: 5 items give 3 rows.
-        int count = mItemTotalCount / 2;
-        if (mItemTotalCount % 2 > 0)
+        int count = mItemTotalCount / mItemCountPerRow;
+        if (mItemTotalCount % mItemCountPerRow > 0)
             count++;
         mLoopListView.SetListItemCount(count);
         // Fills the top panel for the item that opened the popup.
@@ -121,7 +121,7 @@ public class ExchangeConfirm : TTUIPage
         var itemScript = item.GetComponent<ColorItemRow>();
         var rowData = JArray.Parse("[]");
         // Row r holds items 2r and 2r+1; with an odd count the last row holds one.
-        int colorIndex = rowIndex * 2;
+        int colorIndex = rowIndex * mItemCountPerRow;
         rowData.Add(mShowData[colorIndex]);
         if (colorIndex + 1 <= mShowData.Count - 1)
         {

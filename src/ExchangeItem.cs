@@ -20,8 +20,7 @@ public class ExchangeItem : MonoBehaviour
     public void Init()
     {
         mIsInited = true;
-        ClickEventListener mClick = ClickEventListener.Get(gameObject);
-        mClick.SetClickEventHandler((GameObject obj) =>
+        ClickEventListener.Get(gameObject).SetClickEventHandler((GameObject obj) =>
         {
             // Reads m_data at click time, so a reused card reports its latest data.
             EventKit.Broadcast("ExchangeItemClicked", this.m_data);

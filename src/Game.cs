@@ -39,7 +39,7 @@ public class Game : MonoBehaviour
     private List<long> mTmpTapRecord = new List<long>();
     private List<KnifeItem> mFlyingItemScripts = new List<KnifeItem>();
     private List<KnifeItem> mOnPlateItemScripts = new List<KnifeItem>();
-    private double mTimeSpan;
+    private double mLastLandingTime;
 
     private void Awake()
     {
@@ -156,7 +156,7 @@ public class Game : MonoBehaviour
         {
             // Tap intervals are measured from here, so the first interval runs from level start to
             // the first landing.
-            mTimeSpan = UIUtils.GetTimestamp();
+            mLastLandingTime = UIUtils.GetTimestamp();
             mIsPlaying = true;
         }
     }
@@ -256,7 +256,7 @@ public class Game : MonoBehaviour
             return;
         }
 
-        DoMoveFkyingKnife();
+        DoMoveFlyingKnife();
         MovePlateByFrame();
 
         OnLateUpdate();
@@ -387,7 +387,7 @@ public class Game : MonoBehaviour
         }
     }
 
-    private void DoMoveFkyingKnife()
+    private void DoMoveFlyingKnife()
     {
         if(mFlyingItemScripts.Count == 0)
         {
@@ -432,9 +432,9 @@ public class Game : MonoBehaviour
     {
         // This records the time since the previous landing, or since play started for the first
         // one.
-        long timer = UIUtils.GetTimestamp();
-        mTmpTapRecord.Add((long)(timer - mTimeSpan));
-        mTimeSpan = timer;
+        long now = UIUtils.GetTimestamp();
+        mTmpTapRecord.Add((long)(now - mLastLandingTime));
+        mLastLandingTime = now;
         
         script.MoveToPlate();
         script.transform.SetParent(mItemOnPlate.transform);
@@ -558,7 +558,7 @@ public class Game : MonoBehaviour
             mTapRecord += "|";
         }
 
-        Action win = delegate
+        Action finish = delegate
         {
             // Test runs always end in TestOver. Clearing level 3 wins the run; clearing a lower
             // level loads the next one.
@@ -588,11 +588,11 @@ public class Game : MonoBehaviour
         
         if (isWin)
         {
-            win();
+            finish();
         }
         else
         {
-            win();
+            finish();
         }
     }
 

@@ -30,11 +30,11 @@ public class GameData
     {
         // Each config file must hold a top-level JSON array. Two files with the same name make
         // Dictionary.Add throw.
-        TextAsset[] sps = Resources.LoadAll<TextAsset> ("config");
-        for (int i = 0; i < sps.Length; i++)
+        TextAsset[] cfgAssets = Resources.LoadAll<TextAsset> ("config");
+        for (int i = 0; i < cfgAssets.Length; i++)
         {
-            JArray data = JArray.Parse (sps [i].ToString());
-            m_CfgDic.Add (sps [i].name, data);
+            JArray data = JArray.Parse (cfgAssets [i].ToString());
+            m_CfgDic.Add (cfgAssets [i].name, data);
         }
 
         InitCfg ();
@@ -95,7 +95,7 @@ public class GameData
     /*
     * 获取全部cfg
     */
-    public JArray GetALlItemCfg()
+    public JArray GetAllItemCfg()
     {
         return m_AllItemsCfg;
     }
@@ -104,8 +104,7 @@ public class GameData
      */
     public JArray GetTypeList()
     {
-        JArray typeCfg = m_CfgDic["typeCfg"];
-        return typeCfg;
+        return m_CfgDic["typeCfg"];
     }
     /*
      * 获取子类型
@@ -203,51 +202,51 @@ public class GameData
     {
         // Random.Range with ints excludes the max. Level 1 picks 1 or 2, level 2 picks 3 or 4, and
         // level 3 picks 5, 6 or 7. Any other level is used unchanged.
-        int tempLevel = level;
+        int cfgLevel = level;
         if (level == 1)
         {
-            tempLevel = Random.Range(1, 3);
+            cfgLevel = Random.Range(1, 3);
         }
         else if (level == 2)
         {
-            tempLevel = Random.Range(3, 5);
+            cfgLevel = Random.Range(3, 5);
         }
         else if (level == 3)
         {
-            tempLevel = Random.Range(5, 8);
+            cfgLevel = Random.Range(5, 8);
         }
 
-        JArray temp = JArray.Parse("[]");
+        JArray playCfg = JArray.Parse("[]");
 
         foreach (JObject data in m_CfgDic["playCfg"])
         {
-            if ((int)data["level"] == tempLevel)
+            if ((int)data["level"] == cfgLevel)
             {
-                temp.Add(data);
+                playCfg.Add(data);
             }
         }
 
         // A "min:max" value picks a float in that range; "2:4" gives a duration from 2 to 4. The
         // result is written into the config objects themselves, so each call overwrites the
         // previous roll.
-        for (int i = 0; i < temp.Count; i++)
+        for (int i = 0; i < playCfg.Count; i++)
         {
-            string duration = (string)temp[i]["randuration"];
+            string duration = (string)playCfg[i]["randuration"];
             if (!string.IsNullOrEmpty(duration) && duration.Contains(":"))
             {
                 string[] temps = duration.Split(':');
-                temp[i]["duration"] = Random.Range(float.Parse(temps[0]), float.Parse(temps[1]));
+                playCfg[i]["duration"] = Random.Range(float.Parse(temps[0]), float.Parse(temps[1]));
             }
-            string ranangle = (string)temp[i]["ranangle"];
+            string ranangle = (string)playCfg[i]["ranangle"];
             if (!string.IsNullOrEmpty(ranangle) && ranangle.Contains(":"))
             {
                 string[] temps = ranangle.Split(':');
-                temp[i]["angle"] = Random.Range(float.Parse(temps[0]), float.Parse(temps[1]));
+                playCfg[i]["angle"] = Random.Range(float.Parse(temps[0]), float.Parse(temps[1]));
             }
 
         }
 
-        return temp;
+        return playCfg;
     }
 
     /*
@@ -256,8 +255,7 @@ public class GameData
     public JObject GetLevelData(int level)
     {
         // Returns the first entry with a matching level, or null when none matches.
-        JArray tempLevel = m_CfgDic["levelCfg"];
-        foreach (JObject data in tempLevel)
+        foreach (JObject data in m_CfgDic["levelCfg"])
         {
             if ((int)data["level"] == level)
             {

@@ -84,17 +84,17 @@ public class GameDetailPop : TTUIPage
 
         // The 2 counts the header and tab rows. For example, 5 ranking entries give 7 rows. A null
         // list leaves only the two fixed rows.
-        int num = 2;
+        int rowCount = 2;
         if (ptype == 0 && RankingList_cur != null)
         {
-            num += RankingList_cur.Count;
+            rowCount += RankingList_cur.Count;
         }
         else if (ptype == 1 && RankingList_last != null)
         {
-            num += RankingList_last.Count;
+            rowCount += RankingList_last.Count;
         }
 
-        mLoopListView.SetListItemCount(num);
+        mLoopListView.SetListItemCount(rowCount);
     }
 
     private LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)

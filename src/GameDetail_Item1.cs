@@ -58,7 +58,7 @@ public class GameDetail_Item1 : MonoBehaviour
 
             lb_progress.text = string.Format("比赛进度: {0}/{1}", curPlayingNum, totalPlayingNum);
             // The bar fill is the ratio of finished to total. For example, 30 of 120 gives 0.25.
-            progressbar.fillAmount = (float)(curPlayingNum) / (float)(totalPlayingNum);
+            progressbar.fillAmount = (float)curPlayingNum / totalPlayingNum;
 
             lb_matchNumber.text = "期号:" + (string)ItemData.GetValue("periodName");
             icon.sprite = Resources.Load((string)lipstickCfg["img_desc"], typeof(Sprite)) as Sprite; 

@@ -40,8 +40,8 @@ public class GameDetail_Item4 : MonoBehaviour
 
             // endTime is shifted by 28800 seconds, which is 8 hours, before formatting. For
             // example, 0 becomes 28800.
-            int todayTime = (int)ItemData.GetValue("endTime") + 28800;
-            lb_time.text = "颁奖时间: " + UIUtils.FormatTime(todayTime, null);
+            int awardTime = (int)ItemData.GetValue("endTime") + 28800;
+            lb_time.text = "颁奖时间: " + UIUtils.FormatTime(awardTime, null);
 
             string headUrl = (string)ItemData.GetValue("winnerHeadImage");
             Global.mAsyncImgLoader.SetAsyncImage(headUrl, node_head.GetComponent<Image>());

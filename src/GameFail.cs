@@ -86,12 +86,12 @@ public class GameFail : TTUIPage
             {
                 Global.mNetHelper.ResGetScore(level, orderId, resp =>
                 {
-                    JToken time = null;
-                    resp.TryGetValue("addScore", out time);
+                    JToken addScore = null;
+                    resp.TryGetValue("addScore", out addScore);
 
-                    if (time != null)
+                    if (addScore != null)
                     {
-                        UIUtils.UpdateText(gameObject, "Text_reward_num", (int)time + string.Empty);
+                        UIUtils.UpdateText(gameObject, "Text_reward_num", (int)addScore + string.Empty);
                     }
                 });
                 UIUtils.GetChildByName(gameObject, "go_score").SetActive(true);
@@ -156,7 +156,7 @@ public class GameFail : TTUIPage
         UIUtils.GetChildByName(gameObject, "Image_goldicon").SetActive(false);
         UIUtils.GetChildByName(gameObject, "Text_cost").SetActive(false);
 
-        Vector3 trans = UIUtils.GetChildByName(gameObject, "Text_cost").transform.localPosition;
+        Vector3 pos = UIUtils.GetChildByName(gameObject, "Text_cost").transform.localPosition;
         int offset = 62;
         // Free plays are offered only for items costing 500 or less. The text is then centred;
         // otherwise it is shifted 62 to the right.
@@ -168,7 +168,7 @@ public class GameFail : TTUIPage
             offset = 0;
         }
 
-        UIUtils.GetChildByName(gameObject, "Text_cost").transform.localPosition = new Vector3(offset, trans.y, trans.z);
+        UIUtils.GetChildByName(gameObject, "Text_cost").transform.localPosition = new Vector3(offset, pos.y, pos.z);
     }
 
     private void PlayAgin()

@@ -25,14 +25,14 @@ public class GameRelife : TTUIPage
         m_params = (JObject)m_data;
         int remineKnifes = (int)m_params["remineKnifes"];
         // Three revives are allowed per run.
-        int reliveUseCount = 3 - (int)m_params["reliveUseCount"];
+        int reliveLeftCount = 3 - (int)m_params["reliveUseCount"];
 
         // A revive refunds one knife, so an empty reserve still shows 1.
         if(remineKnifes == 0)
         {
             remineKnifes = 1;
         }
-        UIUtils.UpdateText(gameObject, "Text_relive_times", reliveUseCount +string.Empty);
+        UIUtils.UpdateText(gameObject, "Text_relive_times", reliveLeftCount +string.Empty);
         UIUtils.UpdateText(gameObject, "Text_relive_lips_times", remineKnifes + string.Empty);
 
         string reliveConfig = (string)m_params["reliveConfig"];

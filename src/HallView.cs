@@ -102,9 +102,9 @@ public class HallView : TTUIPage
     {
         // Every main tab page gets this broadcast, and only the one whose name matches stays
         // active.
-        bool isO = uiname == name;
-        gameObject.SetActive(isO);
-        if(isO)
+        bool isCurrent = uiname == name;
+        gameObject.SetActive(isCurrent);
+        if(isCurrent)
         {
             EventKit.Broadcast("OnPaoMaDeng", string.Empty);
             gameObject.transform.SetSiblingIndex(1);
@@ -273,12 +273,12 @@ public class HallView : TTUIPage
             {
                 itemlist[i].SetActive(true);
 
-                Game_Item itemData = itemlist[i].GetComponent<Game_Item>();
-                if (!itemData.mIsInited)
+                Game_Item gameItem = itemlist[i].GetComponent<Game_Item>();
+                if (!gameItem.mIsInited)
                 {
-                    itemData.Init();
+                    gameItem.Init();
                 }
-                itemData.UpdateData(mGameItemDataList[idx] as JObject);
+                gameItem.UpdateData(mGameItemDataList[idx] as JObject);
             }
         }
 

@@ -99,8 +99,8 @@ public class HistoryListPop : TTUIPage
 	public override void Awake(GameObject go)
 	{
         // Awake runs once, so the list starts empty and gets its size only from the server reply.
-        GameObject m_LoopScroview = UIUtils.GetChildByName(gameObject, "Scroll View");
-        mLoopListView = m_LoopScroview.GetComponent<SuperScrollView.LoopListView2>();
+        GameObject scrollView = UIUtils.GetChildByName(gameObject, "Scroll View");
+        mLoopListView = scrollView.GetComponent<SuperScrollView.LoopListView2>();
         mLoopListView.InitListView(0, OnGetItemByIndex);
     }
 

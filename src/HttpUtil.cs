@@ -43,8 +43,8 @@ public class HttpUtil
     public string Base64Decode (string str)
     {
         // Throws FormatException when str is not valid Base64, and nothing here catches it.
-        var _b = Convert.FromBase64String (str);
-        return Encoding.UTF8.GetString (_b);
+        var bytes = Convert.FromBase64String (str);
+        return Encoding.UTF8.GetString (bytes);
     }
 
     /// <summary>
@@ -52,8 +52,8 @@ public class HttpUtil
     /// </summary>
     public string Base64Encode (string str)
     {
-        var _b = Encoding.UTF8.GetBytes (str);
-        return Convert.ToBase64String (_b);
+        var bytes = Encoding.UTF8.GetBytes (str);
+        return Convert.ToBase64String (bytes);
     }
 
     /// <summary>

@@ -125,8 +125,8 @@ public class ItemDetail : TTUIPage
         // Times are seconds since the Unix epoch, converted to local time before the seconds are
         // added. For example, 86400 gives 1970-01-02 local.
         System.DateTime startDate = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-        System.DateTime d = startDate.AddSeconds(time);
-        UIUtils.UpdateText(itemObj, "Text_time", d.ToString("yyyy-MM-dd HH:mm:ss"));
+        System.DateTime date = startDate.AddSeconds(time);
+        UIUtils.UpdateText(itemObj, "Text_time", date.ToString("yyyy-MM-dd HH:mm:ss"));
 
         Image imgHead = UIUtils.GetUI<Image>(itemObj, "Image_Head");
         Global.mAsyncImgLoader.SetAsyncImage(head, imgHead, false);
@@ -161,21 +161,21 @@ public class ItemDetail : TTUIPage
 
     void UpdateCodes(JArray allCodes)
     {
-        string mcode = string.Empty;
+        string codeStr = string.Empty;
         // Shows at most the first ten codes, each followed by a comma. Two codes "A" and "B" give
         // "A,B,".
         for (int i = 0; i < 10; i++)
         {
             if (i <= allCodes.Count - 1)
             {
-                mcode = mcode + (string)allCodes[i] + ",";
+                codeStr = codeStr + (string)allCodes[i] + ",";
             }
         }
-        UIUtils.UpdateText(gameObject, "Text_allCode", mcode);
+        UIUtils.UpdateText(gameObject, "Text_allCode", codeStr);
         // With no codes, the "no codes" text replaces the code strip.
-        bool has = (mItemDetail["ticketCodes"] as JArray).Count > 0;
-        UIUtils.GetChildByName(gameObject, "Text_code_left").SetActive(!has);
-        UIUtils.GetChildByName(gameObject, "AllCode").SetActive(has);
+        bool hasCodes = (mItemDetail["ticketCodes"] as JArray).Count > 0;
+        UIUtils.GetChildByName(gameObject, "Text_code_left").SetActive(!hasCodes);
+        UIUtils.GetChildByName(gameObject, "AllCode").SetActive(hasCodes);
     }
 
     void OnUpdateCodes(JArray allCodes)

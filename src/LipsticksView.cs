@@ -149,7 +149,7 @@ public class LipsticksView: TTUIPage
         foreach (var item in mUnShipData)
         {
             JObject itemData = (JObject)item.Value;
-            JObject json = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
+            JObject exchangeCfg = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
 
             GameObject itemObj = GameObject.Instantiate(itemTpl);
             itemObj.SetActive(true);
@@ -179,9 +179,9 @@ public class LipsticksView: TTUIPage
                 }
             });
 
-            UIUtils.UpdateText(itemObj, "Text_name", (string)json["name1"]);
+            UIUtils.UpdateText(itemObj, "Text_name", (string)exchangeCfg["name1"]);
             UIUtils.UpdateText(itemObj, "Text_desc", (string)itemData["create_time"]);
-            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)json["icon"]);
+            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)exchangeCfg["icon"]);
         }
     }
 
@@ -194,16 +194,16 @@ public class LipsticksView: TTUIPage
         foreach (var item in mOnShipData)
         {
             JObject itemData = (JObject)item.Value;
-            JObject json = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
+            JObject exchangeCfg = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
 
             GameObject itemObj = GameObject.Instantiate(itemTpl);
             itemObj.SetActive(true);
             itemObj.transform.SetParent(itemsLayout.transform);
             itemObj.transform.localScale = new Vector3(1, 1, 1);
 
-            UIUtils.UpdateText(itemObj, "Text_name", (string)json["name1"]);
+            UIUtils.UpdateText(itemObj, "Text_name", (string)exchangeCfg["name1"]);
             UIUtils.UpdateText(itemObj, "Text_desc", "订单处理中......");
-            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)json["icon"]);
+            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)exchangeCfg["icon"]);
         }
 
     }
@@ -218,16 +218,16 @@ public class LipsticksView: TTUIPage
         foreach (var item in mShipedData)
         {
             JObject itemData = (JObject)item.Value;
-            JObject json = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
+            JObject exchangeCfg = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);
 
             GameObject itemObj = GameObject.Instantiate(itemTpl);
             itemObj.SetActive(true);
             itemObj.transform.SetParent(itemsLayout.transform);
             itemObj.transform.localScale = new Vector3(1, 1, 1);
 
-            UIUtils.UpdateText(itemObj, "Text_name", (string)json["name1"]);
+            UIUtils.UpdateText(itemObj, "Text_name", (string)exchangeCfg["name1"]);
             UIUtils.UpdateText(itemObj, "Text_desc", (string)itemData["express_no"]);
-            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)json["icon"]);
+            UIUtils.UpdateImage(itemObj, "Image_Icon", (string)exchangeCfg["icon"]);
         }
     }
 }

@@ -32,7 +32,7 @@ public class LoginView : TTUIPage
     private void OnLoginResult()
     {
         mIsLogin = true;
-        Global.mNetHelper.GetUpserInfo();
+        Global.mNetHelper.GetUserInfo();
     }
 
     private void OnUserInfo()

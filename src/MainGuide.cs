@@ -7,7 +7,7 @@ using PribeZa.UI;
 /// </summary>
 public class MainGuide : TTUIPage
 {
-    private int mDefalutIndex = 1;
+    private int mGuideIndex = 1;
     private List<GameObject> mGuideList = new List<GameObject>();
 
     public MainGuide() : base (UIType.PopUp, UIMode.DoNothing, UICollider.None){
@@ -26,14 +26,14 @@ public class MainGuide : TTUIPage
     {
         base.OnEnter();
 
-        // The index is 1-based: panel i is shown when mDefalutIndex equals i.
-        mDefalutIndex = 1;
+        // The index is 1-based: panel i is shown when mGuideIndex equals i.
+        mGuideIndex = 1;
         ShowGuide();
     }
 
     private void OnNextClick()
     {
-        mDefalutIndex++;
+        mGuideIndex++;
         ShowGuide();
     }
 
@@ -41,7 +41,7 @@ public class MainGuide : TTUIPage
     {
         // With two panels, the second click makes the index 3. The guide then closes and hands
         // control back to MainHall's tip queue.
-        if (mDefalutIndex - 1 >= mGuideList.Count)
+        if (mGuideIndex - 1 >= mGuideList.Count)
         {
             EventKit.Broadcast("NextTips");
             GoBack();
@@ -50,7 +50,7 @@ public class MainGuide : TTUIPage
 
         for (int i = 1; i < mGuideList.Count + 1; i++)
         {
-            if (mDefalutIndex == i)
+            if (mGuideIndex == i)
             {
                 mGuideList[i - 1].SetActive(true);
             }

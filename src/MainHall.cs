@@ -54,29 +54,29 @@ public class MainHall : TTUIPage {
             });
         }, 0);
 
-        Hashtable hasGame = new Hashtable ();
-        hasGame.Add ("bName", "Button_game");
-        hasGame.Add ("uImg", "Textures/main/main_nav_lips");
-        hasGame.Add ("sImg", "Textures/main/main_nav_lips_selected");
+        Hashtable gameTextures = new Hashtable ();
+        gameTextures.Add ("bName", "Button_game");
+        gameTextures.Add ("uImg", "Textures/main/main_nav_lips");
+        gameTextures.Add ("sImg", "Textures/main/main_nav_lips_selected");
 
-        Hashtable hasShop = new Hashtable ();
-        hasShop.Add ("bName", "Button_shop");
-        hasShop.Add ("uImg", "Textures/main/main_nav_shop");
-        hasShop.Add ("sImg", "Textures/main/main_nav_shop_selected");
+        Hashtable shopTextures = new Hashtable ();
+        shopTextures.Add ("bName", "Button_shop");
+        shopTextures.Add ("uImg", "Textures/main/main_nav_shop");
+        shopTextures.Add ("sImg", "Textures/main/main_nav_shop_selected");
 
-        Hashtable hasPlayer = new Hashtable ();
-        hasPlayer.Add ("bName", "Button_player");
-        hasPlayer.Add ("uImg", "Textures/main/main_nav_my");
-        hasPlayer.Add ("sImg", "Textures/main/main_nav_my_selected");
+        Hashtable playerTextures = new Hashtable ();
+        playerTextures.Add ("bName", "Button_player");
+        playerTextures.Add ("uImg", "Textures/main/main_nav_my");
+        playerTextures.Add ("sImg", "Textures/main/main_nav_my_selected");
 
         Hashtable happyGame = new Hashtable();
         happyGame.Add("bName", "Button_happygame");
         happyGame.Add("uImg", "Textures/main/main_nav_happy");
         happyGame.Add("sImg", "Textures/main/main_nav_happygame_selected");
 
-        mBtnTextures.Add (hasGame);
-        mBtnTextures.Add (hasShop);
-        mBtnTextures.Add (hasPlayer);
+        mBtnTextures.Add (gameTextures);
+        mBtnTextures.Add (shopTextures);
+        mBtnTextures.Add (playerTextures);
         mBtnTextures.Add(happyGame);
 
         mViewList.Add ("HallView");
@@ -182,8 +182,8 @@ public class MainHall : TTUIPage {
     {
         // PlayerPrefs persists across sessions, so the guide opens once per device. The key is set
         // before opening.
-        bool isValue = PlayerPrefs.GetInt ("MainGuide", -1) == -1;
-        if (isValue) {
+        bool isFirstTime = PlayerPrefs.GetInt ("MainGuide", -1) == -1;
+        if (isFirstTime) {
             PlayerPrefs.SetInt ("MainGuide", 1);
             Global.mUIMgr.OpenPopUI ("MainGuide");
         } else {

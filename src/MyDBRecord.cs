@@ -68,12 +68,12 @@ public class MyDBRecord : TTUIPage
         JObject oneData = UIHelper.GetOneWinData((string)itemData["id"]);
         // Seconds since the Unix epoch, read as local time.
         System.DateTime startDate = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-        System.DateTime d = startDate.AddSeconds((long)itemData["et"]);
+        System.DateTime endDate = startDate.AddSeconds((long)itemData["et"]);
         UIUtils.UpdateImage(itemObj, "Image_item", (string)oneData["img"]);
         UIUtils.UpdateText(itemObj, "Text_name", (string)oneData["name_title"]);
         UIUtils.UpdateText(itemObj, "Text_qihao", "期号:" + itemData["pi"]);
         // An et of 0 means not yet drawn, shown as in progress.
-        string endTime = (long)itemData["et"] == 0 ? "进行中" : d.ToString("yyyy-MM-dd HH:mm:ss");
+        string endTime = (long)itemData["et"] == 0 ? "进行中" : endDate.ToString("yyyy-MM-dd HH:mm:ss");
         UIUtils.UpdateText(itemObj, "Text_time", "开奖时间:" + endTime);
         UIUtils.UpdateText(itemObj, "Text_num", "购买数量:" + itemData["tn"]);
         // List items are pooled and reused, so the arrow and number text are hidden before the
@@ -123,11 +123,11 @@ public class MyDBRecord : TTUIPage
         {
             UIUtils.GetChildByName(itemObj, "Button_code").SetActive(true);
             UIUtils.AddBtnCallback(itemObj, "Button_code", (object obj) => {
-                JObject obj1 = JObject.Parse("{}");
-                obj1.Add("periodId", itemData["pi"]);
+                JObject msgData = JObject.Parse("{}");
+                msgData.Add("periodId", itemData["pi"]);
                 // Codes are fetched by period id on each press. A non-zero errorCode shows a toast
                 // and opens nothing.
-                Global.mNetHelper.DoCommonRes("lotteryPeriodIdUserCodes", obj1, (resp)=> {
+                Global.mNetHelper.DoCommonRes("lotteryPeriodIdUserCodes", msgData, (resp)=> {
                     int errorCode = (int)resp["errorCode"];
                     if (errorCode != 0)
                     {

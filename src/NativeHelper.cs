@@ -34,17 +34,17 @@ public class NativeHelper
         public void InitNative ()
         {
                 //安卓平台初始化相关helper类
-                AndroidJavaClass player = new AndroidJavaClass ("com.ralderex.plugins.WxHelper");
-                WxHelper = player.CallStatic<AndroidJavaObject> ("getInstance");
+                AndroidJavaClass wxClass = new AndroidJavaClass ("com.ralderex.plugins.WxHelper");
+                WxHelper = wxClass.CallStatic<AndroidJavaObject> ("getInstance");
 
-                AndroidJavaClass qqPlayer = new AndroidJavaClass ("com.ralderex.plugins.QQHelper");
-                QQHelper = qqPlayer.CallStatic<AndroidJavaObject> ("getInstance");
+                AndroidJavaClass qqClass = new AndroidJavaClass ("com.ralderex.plugins.QQHelper");
+                QQHelper = qqClass.CallStatic<AndroidJavaObject> ("getInstance");
 
-                AndroidJavaClass userPlayer = new AndroidJavaClass ("com.ralderex.plugins.UserInfoImpl");
-                UserInfoImpl = userPlayer.CallStatic<AndroidJavaObject> ("getInstance");
+                AndroidJavaClass userInfoClass = new AndroidJavaClass ("com.ralderex.plugins.UserInfoImpl");
+                UserInfoImpl = userInfoClass.CallStatic<AndroidJavaObject> ("getInstance");
 
-                AndroidJavaClass umengPlayer = new AndroidJavaClass ("com.ralderex.plugins.Umeng");
-                Umeng = umengPlayer.CallStatic<AndroidJavaObject> ("getInstance");
+                AndroidJavaClass umengClass = new AndroidJavaClass ("com.ralderex.plugins.Umeng");
+                Umeng = umengClass.CallStatic<AndroidJavaObject> ("getInstance");
         }
 
         //是否安装了微信

@@ -36,7 +36,7 @@ public class NetHelper {
 		return string.Format(uri, api);
     }
 
-    public void GetUpserInfo(JObject data = null)
+    public void GetUserInfo(JObject data = null)
     {
         string uri = GetUrl("getInfo");
         Global.mHttpUtil.Post(uri, "{}", (int ret, JObject resp) =>
@@ -140,7 +140,7 @@ public class NetHelper {
             if (callback != null)
             {
                 callback(resp);
-                GetUpserInfo();
+                GetUserInfo();
             }
         });
     }
@@ -251,8 +251,8 @@ public class NetHelper {
 
 	public void OpenGoodsDetail(int itemId)
 	{
-		int v0 = (int)Mathf.Floor (itemId / 10000);
-		string baseUrl = string.Format (Global.mCfg.ResUrl + "/p_image/lipstick/{0}/", v0);
+		int category = (int)Mathf.Floor (itemId / 10000);
+		string baseUrl = string.Format (Global.mCfg.ResUrl + "/p_image/lipstick/{0}/", category);
 		string finalUrl = string.Format (baseUrl + "{0}.json", itemId);
 		Global.mHttpUtil.Get (finalUrl, (int ret, string resp) => {
 			if(ret == 0){
@@ -409,7 +409,7 @@ public class NetHelper {
 		});
 	}
 
-	public void endHappyGame(int playingId, int score, Action<JObject> callback, Action callback2)
+	public void endHappyGame(int playingId, int score, Action<JObject> callback, Action failCallback)
 	{
 		string uri = GetUrl ("eliminationGameOver");
 		var data = JObject.Parse("{}");
@@ -430,9 +430,9 @@ public class NetHelper {
 			}
 			else
 			{
-				if(callback2 != null)
+				if(failCallback != null)
 				{
-					callback2();
+					failCallback();
 				}
 			}
 		});

@@ -72,10 +72,10 @@ public class PaoMaDeng : MonoBehaviour
             float duration = 5;                                         //跑完的时间
             mPaoMadengText.text = msg;
 
-            float txetWidth = mPaoMadengText.preferredWidth;
+            float textWidth = mPaoMadengText.preferredWidth;
             // Distance adds the text width so the text fully leaves. With width 500, distance is
             // 800 and speed is 160/s, so duration works out to 5 s again.
-            float distance = begin_X - end_X + txetWidth;          //总移动的距离
+            float distance = begin_X - end_X + textWidth;          //总移动的距离
             float speed = distance / duration;                          //移动的速度
                                                                         //循环播放次数
             int loop = 1;

@@ -195,7 +195,7 @@ public class PlayerSettingView : TTUIPage
                     data.Add ("isSign", false);
                     data.Add ("coins", Global.mPlayer["setPhoneRewardCoin"]);
                     Global.mUIMgr.OpenPopUI("RewardView", data);
-                    Global.mNetHelper.GetUpserInfo();
+                    Global.mNetHelper.GetUserInfo();
                 }
 
                 mIsChangePhone = false;

@@ -27,11 +27,11 @@ public class RewardView:TTUIPage
         goldTxt.text = string.Format("<size=72><color=#FF9C00>+{0}</color></size>金币", data["coins"].Value<int>());
 
         // 为了适应其他类型的数据 加入图片地址
-        JToken imgPath = false;
-        imgPath = data.TryGetValue("imgPath", out imgPath);
+        JToken hasImgPath = false;
+        hasImgPath = data.TryGetValue("imgPath", out hasImgPath);
         // When the data has an imgPath entry, the background sprite is loaded from Resources at
         // that path.
-        if (imgPath.Value<bool>())
+        if (hasImgPath.Value<bool>())
         {
             string imgpath = (string)data["imgPath"];
 

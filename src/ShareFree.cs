@@ -81,7 +81,7 @@ public class ShareFree : TTUIPage
                 // Response fields are merged into the player first, so FreshDetail sees the new
                 // masterId and hides the input.
                 Global.mPlayer.UpdateData(resp);
-                Global.mNetHelper.GetUpserInfo();
+                Global.mNetHelper.GetUserInfo();
                 FreshDetail();
             }
             else

@@ -80,7 +80,7 @@ public class ShareInvite : TTUIPage
                 // Response fields are merged into the player before FreshDetail, so the bound
                 // inviter shows at once.
                 Global.mPlayer.UpdateData(resp);
-                Global.mNetHelper.GetUpserInfo();
+                Global.mNetHelper.GetUserInfo();
                 FreshDetail();
             }
             else

@@ -134,12 +134,12 @@ public class ShopView : TTUIPage
         }
     }
 
-    void InitTimeCard(GameObject weekCardObj, JArray weekCardData)
+    void InitTimeCard(GameObject timeCardObj, JArray timeCardData)
     {
-        for (int i = 0; i < weekCardData.Count; i++)
+        for (int i = 0; i < timeCardData.Count; i++)
         {
-            JObject goods = (JObject)weekCardData[i];
-            GameObject itemObj = UIUtils.GetChildByName(weekCardObj, string.Format("ShopTimeCardItem{0}", i));
+            JObject goods = (JObject)timeCardData[i];
+            GameObject itemObj = UIUtils.GetChildByName(timeCardObj, string.Format("ShopTimeCardItem{0}", i));
             string pidstr = (string)goods["pid"];
             // The shown price is the pid without "bs_", e.g. "bs_30" shows "￥30". The full "bs_"
             // id is passed back to the order request.
@@ -208,7 +208,7 @@ public class ShopView : TTUIPage
                 {
                     Global.mToastMgr.CreatToast("充值成功");
                     // Refreshes player info so the new balance reaches every listener.
-                    Global.mNetHelper.GetUpserInfo(null);
+                    Global.mNetHelper.GetUserInfo(null);
                 }
                 else
                 {

@@ -65,8 +65,8 @@ public class StartGameView : TTUIPage
             mParams["itemType"] = 1;
         }
         EventKit.Broadcast("UpdateUserInfo");
-        bool showFreeBtn = ((int)mParams["itemType"] == 1);
-        UIUtils.GetChildByName(gameObject, "Button_timecard").SetActive(showFreeBtn);
+        bool showTimeCardBtn = ((int)mParams["itemType"] == 1);
+        UIUtils.GetChildByName(gameObject, "Button_timecard").SetActive(showTimeCardBtn);
 
         UIUtils.UpdateImage(gameObject, "Image_detail", (string)mParams["img"]);
         if(Global.mInstance.mMinuteCardTime > 0)

@@ -97,14 +97,14 @@ public class TimeCard : TTUIPage
         });
     }
 
-    void InitTimeCard(GameObject weekCardObj, JArray weekCardData)
+    void InitTimeCard(GameObject timeCardObj, JArray timeCardData)
     {
-        for (int i = 0; i < weekCardData.Count; i++)
+        for (int i = 0; i < timeCardData.Count; i++)
         {
-            JObject goods = (JObject)weekCardData[i];
+            JObject goods = (JObject)timeCardData[i];
             // Slots here are numbered from 1 (ShopTimeCardItem1, ...), unlike the zero-based slots
             // in the shop.
-            GameObject itemObj = UIUtils.GetChildByName(weekCardObj, string.Format("ShopTimeCardItem{0}", i+1));
+            GameObject itemObj = UIUtils.GetChildByName(timeCardObj, string.Format("ShopTimeCardItem{0}", i+1));
             string pidstr = (string)goods["pid"];
             string price = pidstr.Replace("bs_", string.Empty);
             UIUtils.UpdateText(itemObj, "Text", (string)goods["desc2"]);

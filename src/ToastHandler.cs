@@ -43,9 +43,9 @@ public class ToastHandler : MonoBehaviour
         });
         text.DOFade(0, 2);
     }
-    public void Move(float speed, int targetPos)
+    public void Move(float duration, int targetPos)
     {
         // targetPos counts toast heights: the local Y target is targetPos times the box height.
-        this.transform.DOLocalMoveY(targetPos*image.rectTransform.sizeDelta.y, speed);
+        this.transform.DOLocalMoveY(targetPos*image.rectTransform.sizeDelta.y, duration);
     }
 }

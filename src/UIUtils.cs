@@ -221,8 +221,7 @@ public class UIUtils : MonoBehaviour {
     {
         // Milliseconds since the Unix epoch in UTC, the same as GetTimeStamp(false).
         TimeSpan ts = System.DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
-        long time = Convert.ToInt64(ts.TotalMilliseconds);
-        return time;
+        return Convert.ToInt64(ts.TotalMilliseconds);
     }
 
     // Destory GameObject's children;
@@ -295,7 +294,7 @@ public class UIUtils : MonoBehaviour {
     {
         GameObject go = Instantiate(Resources.Load("Prefabs/Common/AlertPop")) as GameObject;
         AlertPop alert = go.GetComponent<AlertPop>();
-        alert.getErrorCode(code);
+        alert.showErrorCode(code);
     }
 
     public static string FormatTime(int time, string format = null)
@@ -307,11 +306,11 @@ public class UIUtils : MonoBehaviour {
         return dt.AddSeconds(time).ToString(format);
     }
     
-    public static long GetTimeStamp(bool bflag = true)
+    public static long GetTimeStamp(bool inSeconds = true)
     {
         TimeSpan ts = System.DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
         long time;
-        if (bflag)
+        if (inSeconds)
         {
             // Convert.ToInt64 rounds to the nearest value, with ties going to even, rather than
             // truncating.

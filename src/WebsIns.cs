@@ -63,8 +63,7 @@ public class WebsIns
 
     private byte[] getBytes(string message)
     {
-        var b = System.Text.Encoding.Default.GetBytes(message);
-        return b;
+        return System.Text.Encoding.Default.GetBytes(message);
     }
 
     /// <summary>
@@ -85,10 +84,10 @@ public class WebsIns
     {
         // Messages arrive as Base64 of UTF-8 text. A frame that is not valid Base64 throws here.
         var bytes = Convert.FromBase64String(message);
-        var log = System.Text.Encoding.UTF8.GetString(bytes);
-        Debuger.Log($"websocket  message {log}");
+        var notice = System.Text.Encoding.UTF8.GetString(bytes);
+        Debuger.Log($"websocket  message {notice}");
         // Listeners registered for "OnPaoMaDeng" receive the decoded text.
-        EventKit.Broadcast<string>("OnPaoMaDeng", log);
+        EventKit.Broadcast<string>("OnPaoMaDeng", notice);
        
 
     }

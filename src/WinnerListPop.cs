@@ -58,8 +58,8 @@ public class WinnerListPop : TTUIPage
 	// 界面初始化
 	public override void Awake(GameObject go)
 	{
-        GameObject m_LoopScroview = UIUtils.GetChildByName(gameObject, "Scroll View");
-        mLoopListView = m_LoopScroview.GetComponent<LoopStaggeredGridView>();
+        GameObject scrollView = UIUtils.GetChildByName(gameObject, "Scroll View");
+        mLoopListView = scrollView.GetComponent<LoopStaggeredGridView>();
         // Two columns, each item 360 wide, which gives 720 of item width per row.
         GridViewLayoutParam staggeredParam = new GridViewLayoutParam();
         staggeredParam.mColumnOrRowCount = 2; //每行的个数

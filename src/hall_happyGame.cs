@@ -155,10 +155,10 @@ public class hall_happyGame : TTUIPage
         EventKit.Unsubscribe<string>("SwitchMainView", OnSwitchMainView);
     }
 
-    private void OnSwitchMainView(string uiname)
+    private void OnSwitchMainView(string viewName)
     {
         // The page is active only while the switched-to view name equals this page's name.
-        bool enabled = uiname == name;
+        bool enabled = viewName == name;
         gameObject.SetActive(enabled);
         if (enabled)
         {
@@ -192,9 +192,9 @@ public class hall_happyGame : TTUIPage
                 int err_code = (int)resp["errorCode"];
                 if (err_code == 0)
                 {
-                    JToken isHavingMy;
+                    JToken winPeriodNotice;
                     // The reward popup opens only when the response includes winPeriodNotice.
-                    if (resp.TryGetValue("winPeriodNotice", out isHavingMy))
+                    if (resp.TryGetValue("winPeriodNotice", out winPeriodNotice))
                         Global.mUIMgr.OpenPopUI("ShowRewardPop", resp.GetValue("winPeriodNotice"));
                 }
                 else

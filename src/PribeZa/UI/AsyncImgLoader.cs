@@ -82,10 +82,10 @@ namespace PribeZa.UI
             }
 
             // The sprite covers the full texture with a bottom-left pivot.
-            Sprite m_sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0, 0));
-            image.sprite = m_sprite;
+            Sprite sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0, 0));
+            image.sprite = sprite;
             // Holds the last loaded sprite, whichever image it was set on.
-            myWXPic = m_sprite;
+            myWXPic = sprite;
             if (callback != null)
             {
                 callback();
@@ -100,9 +100,9 @@ namespace PribeZa.UI
 
             Texture2D texture = www.texture;
             www.Dispose();
-            Sprite m_sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
-            image.sprite = m_sprite;
-            myWXPic = m_sprite;
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
+            image.sprite = sprite;
+            myWXPic = sprite;
             if (callback != null)
             {
                 callback();

@@ -23,7 +23,7 @@ namespace PribeZa.UI
         public void CaptureTexture(RectTransform rect, Action callback)
         {
 
-            Vector3 werfPos = RectTransformUtility.WorldToScreenPoint(TTUIRoot.Instance.uiCamera, rect.gameObject.transform.position);
+            Vector3 screenPos = RectTransformUtility.WorldToScreenPoint(TTUIRoot.Instance.uiCamera, rect.gameObject.transform.position);
 
             Canvas canvas = GameObject.Find("UIRoot").GetComponent<Canvas>();
             CanvasScaler canvasScaler = canvas.GetComponent<CanvasScaler>();
@@ -35,8 +35,8 @@ namespace PribeZa.UI
 
             // Moves from the pivot to the bottom-left corner in screen pixels. For example, a
             // pivot of 0.5, a width of 200 and a ratio of 1.5 subtract 150.
-            float rect_x = werfPos.x - rect.sizeDelta.x * rect.pivot.x * w_scaleRatio;
-            float rect_y = werfPos.y - rect.sizeDelta.y * rect.pivot.y * w_scaleRatio;
+            float rect_x = screenPos.x - rect.sizeDelta.x * rect.pivot.x * w_scaleRatio;
+            float rect_y = screenPos.y - rect.sizeDelta.y * rect.pivot.y * w_scaleRatio;
 
             Rect targetRect = new Rect(rect_x, rect_y, rect.sizeDelta.x * w_scaleRatio, rect.sizeDelta.y * w_scaleRatio);
             Debug.Log(string.Format("x:{0}, y:{1}, width:{2}, height:{3}", targetRect.x, targetRect.y, targetRect.width, targetRect.height));

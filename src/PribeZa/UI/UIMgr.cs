@@ -144,7 +144,7 @@ namespace PribeZa.UI
             {
                 tpage = m_currentPageNodes[i];
                 tpage.Hide();
-                ((IDisposable)tpage).Dispose();
+                tpage.Dispose();
             }
             m_currentPageNodes.Clear();
             string[] keys = new List<string>(m_allPages.Keys).ToArray();
@@ -152,7 +152,7 @@ namespace PribeZa.UI
             {
                 tpage = m_allPages[key];
                 tpage.Hide();
-                ((IDisposable)tpage).Dispose();
+                tpage.Dispose();
             }
             m_allPages.Clear();
             GC.Collect();
@@ -308,7 +308,7 @@ namespace PribeZa.UI
             else
             {
                 page.Hide();
-                ((IDisposable)page).Dispose();
+                page.Dispose();
             }
         }
     }
