@@ -108,8 +108,8 @@ public class FrameworkTests
                 Assert.InRange((int)s["level"], 5, 7);
                 if (s["ranangle"] is JToken range)
                 {
-                    string[] mm = ((string)range).Split(':');
-                    Assert.InRange((float)s["angle"], float.Parse(mm[0]), float.Parse(mm[1]));
+                    string[] bounds = ((string)range).Split(':');
+                    Assert.InRange((float)s["angle"], float.Parse(bounds[0]), float.Parse(bounds[1]));
                 }
             }
         }

@@ -67,7 +67,7 @@ public sealed class GameSession : IDisposable
     {
         Type t = Type(type);
         const BindingFlags any = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-        return (object)t.GetField(member, any)?.GetValue(null) ?? t.GetProperty(member, any).GetValue(null);
+        return t.GetField(member, any)?.GetValue(null) ?? t.GetProperty(member, any).GetValue(null);
     }
 
     public void SetStatic(string type, string member, object value) { Type(type).GetField(member).SetValue(null, value); }

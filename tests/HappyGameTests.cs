@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 17-20: the happyGame hall, entering a round, the round's server calls; alerts and toasts.</summary>
+/// <summary>The happyGame hall, entering a round, the round's server calls; alerts and toasts.</summary>
 public class HappyGameTests
 {
     // Seeded rounds by showId: 1 "50ml 花香" playing, 2 "30ml 果香" sold out, 3 "01 正红" playing

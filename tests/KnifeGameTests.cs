@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 3 and 4: the start pop-up and the knife game.</summary>
+/// <summary>The start pop-up and the knife game.</summary>
 public class KnifeGameTests
 {
     static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;

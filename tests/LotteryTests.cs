@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Job 16: the lottery (duobao) from the hall to a won draw; its buying rules, codes and records.</summary>
+/// <summary>The lottery (duobao) from the hall to a won draw; its buying rules, codes and records.</summary>
 public class LotteryTests
 {
     static string Part(string screen, string panel) => screen.Substring(screen.IndexOf(panel));

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 9 to 15: player area and settings, profile, daily sign-in, prizes, redeem codes, invites and sharing, agent.</summary>
+/// <summary>Player area and settings, profile, daily sign-in, prizes, redeem codes, invites and sharing, agent.</summary>
 public class PlayerTests
 {
     static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 5 to 8: the shop, the time card, the exchange store and the score history.</summary>
+/// <summary>The shop, the time card, the exchange store and the score history.</summary>
 public class ShopTests
 {
     static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;

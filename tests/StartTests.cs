@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: start, sign in, the start-up tips and the hall; and HttpUtil against the server stand-in.</summary>
+/// <summary>Start, sign in, the start-up tips and the hall; and HttpUtil against the server stand-in.</summary>
 public class StartTests
 {
     /// <summary>Signs in with WeChat and clicks through the first-run tips to the bare hall.</summary>

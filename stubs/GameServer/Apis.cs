@@ -116,16 +116,16 @@ namespace GameServer
             });
             Register("bindCode", (p, d) =>
             {
-                var m = players.Values.FirstOrDefault(x => x.InviteCode == (string)d["code"]);
+                var master = players.Values.FirstOrDefault(x => x.InviteCode == (string)d["code"]);
                 if (p.MasterId != 0) return Err(104);
-                if (m == null) return Err(103);
-                if (m == p) return Err(108);
-                p.MasterId = m.UserId;
-                p.MasterName = m.Name;
-                m.Free += settings.BindFree;
-                Commission(m, p, 1);
-                var mm = players.Values.FirstOrDefault(x => x.UserId == m.MasterId);
-                if (mm != null) Commission(mm, p, 2);
+                if (master == null) return Err(103);
+                if (master == p) return Err(108);
+                p.MasterId = master.UserId;
+                p.MasterName = master.Name;
+                master.Free += settings.BindFree;
+                Commission(master, p, 1);
+                var grandMaster = players.Values.FirstOrDefault(x => x.UserId == master.MasterId);
+                if (grandMaster != null) Commission(grandMaster, p, 2);
                 return new JObject { ["masterId"] = p.MasterId, ["masterName"] = p.MasterName };
             });
             Register("exchangeMoney", (p, d) =>

@@ -11,7 +11,7 @@ namespace GameServer
 {
     public partial class Server
     {
-        class Play { public int Id, Bot, Score, Added, Props; public PlayerData P; public bool Over; public string Record; public DateTime Start = DateTime.Now; }
+        class Play { public int Id, Bot, Score, Added, Props; public PlayerData Player; public bool Over; public string Record; public DateTime Start = DateTime.Now; }
 
         class Round
         {
@@ -36,7 +36,7 @@ namespace GameServer
 
         Play AddPlay(Round r, PlayerData p, int bot, int score, bool over)
         {
-            var x = new Play { Id = ++nextPlay, P = p, Bot = bot, Score = score, Over = over };
+            var x = new Play { Id = ++nextPlay, Player = p, Bot = bot, Score = score, Over = over };
             r.Plays.Add(x);
             TryDraw(r);
             return x;
@@ -48,27 +48,27 @@ namespace GameServer
             r.Win = r.Plays.Aggregate((a, b) => b.Score > a.Score ? b : a);
             r.End = Now();
             roundsDrawn.Add(r);
-            if (r.Win.P != null)
+            if (r.Win.Player != null)
             {
-                r.Win.P.Extra["eliminationWin"] = true;
-                AddPrize(r.Win.P, r.Award, 0);
+                r.Win.Player.Extra["eliminationWin"] = true;
+                AddPrize(r.Win.Player, r.Award, 0);
             }
             NewRound(r.Award, r.ShowId, r.State, r.Total, r.Coin);
         }
 
         // best score per player of a round, highest first: (player, bot, score)
         static List<Play> Ranking(Round r) =>
-            r.Plays.GroupBy(x => x.P != null ? "p" + x.P.UserId : "b" + x.Bot).Select(g => g.Aggregate((a, b) => b.Score > a.Score ? b : a))
+            r.Plays.GroupBy(x => x.Player != null ? "p" + x.Player.UserId : "b" + x.Bot).Select(g => g.Aggregate((a, b) => b.Score > a.Score ? b : a))
                 .Where(x => x.Score > 0).OrderByDescending(x => x.Score).ToList();
 
-        static int Best(Round r, PlayerData p) => r.Plays.Where(x => x.P == p).Select(x => x.Score).DefaultIfEmpty(0).Max();
+        static int Best(Round r, PlayerData p) => r.Plays.Where(x => x.Player == p).Select(x => x.Score).DefaultIfEmpty(0).Max();
 
-        static int RankOf(Round r, PlayerData p) => Ranking(r).FindIndex(x => x.P == p) + 1;
+        static int RankOf(Round r, PlayerData p) => Ranking(r).FindIndex(x => x.Player == p) + 1;
 
         JObject Ended(Round r) => new JObject
         {
             ["periodId"] = r.Id, ["awardId"] = r.Award, ["periodName"] = r.Name, ["endTime"] = r.End,
-            ["winnerNick"] = NameOf(r.Win.P, r.Win.Bot), ["winnerScore"] = r.Win.Score, ["winnerHeadImage"] = HeadOf(r.Win.P, r.Win.Bot),
+            ["winnerNick"] = NameOf(r.Win.Player, r.Win.Bot), ["winnerScore"] = r.Win.Score, ["winnerHeadImage"] = HeadOf(r.Win.Player, r.Win.Bot),
         };
 
         static JObject Listed(Round r) => new JObject { ["periodId"] = r.Id, ["awardId"] = r.Award, ["periodName"] = r.Name, ["showId"] = r.ShowId };
@@ -80,7 +80,7 @@ namespace GameServer
             int id = (int?)d["playingId"] ?? 0;
             var r = rounds.FirstOrDefault(x => x.Plays.Any(y => y.Id == id));
             var play = r?.Plays.First(y => y.Id == id);
-            if (play == null || play.P != p || play.Over) return Fail(1205, "本局游戏不存在或已结束");
+            if (play == null || play.Player != p || play.Over) return Fail(1205, "本局游戏不存在或已结束");
             var o = then(r, play) ?? new JObject();
             if (o["errorCode"] != null) return o;
             o["playingId"] = id;
@@ -132,7 +132,7 @@ namespace GameServer
                     ["totalPlayingNum"] = r.Total, ["curPlayingNum"] = r.Plays.Count, ["myHighest"] = Best(r, p), ["myRanking"] = RankOf(r, p),
                     ["periodRankingList"] = new JArray(Ranking(r).Select((x, i) => new JObject
                     {
-                        ["nick"] = NameOf(x.P, x.Bot), ["headImage"] = HeadOf(x.P, x.Bot), ["score"] = x.Score, ["ranking"] = i + 1,
+                        ["nick"] = NameOf(x.Player, x.Bot), ["headImage"] = HeadOf(x.Player, x.Bot), ["score"] = x.Score, ["ranking"] = i + 1,
                     })),
                 };
             });
@@ -143,19 +143,19 @@ namespace GameServer
             Register("eliminationEndPeriodList", (p, d) => new JObject { ["endPeriodList"] = new JArray(roundsDrawn.AsEnumerable().Reverse().Select(Ended)) });
             Register("eliminationUserPlayingList", (p, d) => new JObject
             {
-                ["userPlayingList"] = new JArray(rounds.Where(r => r.Plays.Any(x => x.P == p)).OrderByDescending(r => r.Plays.Last(x => x.P == p).Id).Select(r =>
+                ["userPlayingList"] = new JArray(rounds.Where(r => r.Plays.Any(x => x.Player == p)).OrderByDescending(r => r.Plays.Last(x => x.Player == p).Id).Select(r =>
                 {
                     var o = r.End == 0 ? Listed(r) : Ended(r);
                     o["myHighest"] = Best(r, p);
                     o["myRanking"] = RankOf(r, p);
-                    o["myPlayingNum"] = r.Plays.Count(x => x.P == p);
-                    o["winState"] = r.End == 0 ? 0 : r.Win.P == p ? 1 : 2;
+                    o["myPlayingNum"] = r.Plays.Count(x => x.Player == p);
+                    o["winState"] = r.End == 0 ? 0 : r.Win.Player == p ? 1 : 2;
                     return o;
                 })),
             });
             Register("eliminationWinPeriodNotice", (p, d) =>
             {
-                var won = roundsDrawn.Where(r => r.Win.P == p && !r.Noticed).ToList();
+                var won = roundsDrawn.Where(r => r.Win.Player == p && !r.Noticed).ToList();
                 won.ForEach(r => r.Noticed = true);
                 p.Extra["eliminationWin"] = false;
                 var o = new JObject { ["eliminationWin"] = false };
@@ -197,7 +197,7 @@ namespace GameServer
             {
                 var m = Regex.Match(path, @"^/record/[^/]+/(.+)_(\d+)/(\d+)_(\d+)_(\d+)$");
                 var r = m.Success ? rounds.FirstOrDefault(x => x.Id.ToString() == m.Groups[2].Value && x.Name == m.Groups[1].Value) : null;
-                var play = r?.Plays.FirstOrDefault(x => x.Id.ToString() == m.Groups[4].Value && x.P?.UserId.ToString() == m.Groups[3].Value);
+                var play = r?.Plays.FirstOrDefault(x => x.Id.ToString() == m.Groups[4].Value && x.Player?.UserId.ToString() == m.Groups[3].Value);
                 if (play == null) return (404, "text/plain", Encoding.UTF8.GetBytes("no such playing"));
                 var text = Encoding.UTF8.GetString(b);
                 try { text = Encoding.UTF8.GetString(Convert.FromBase64String(text)); } catch (FormatException) { }

@@ -10,7 +10,7 @@ namespace GameServer
     {
         const int FirstCode = 10000001;
 
-        class Sale { public PlayerData P; public int Bot, First, Count; public long Time; }
+        class Sale { public PlayerData Player; public int Bot, First, Count; public long Time; }
 
         class LotPeriod
         {
@@ -50,7 +50,7 @@ namespace GameServer
 
         Sale Sell(LotPeriod r, PlayerData p, int bot, int n)
         {
-            var s = new Sale { P = p, Bot = bot, First = FirstCode + r.Sold, Count = Math.Min(n, r.Total - r.Sold), Time = Now() };
+            var s = new Sale { Player = p, Bot = bot, First = FirstCode + r.Sold, Count = Math.Min(n, r.Total - r.Sold), Time = Now() };
             r.Sales.Add(s);
             if (r.Sold < r.Total) return s;
             r.WinCode = FirstCode + random.Next(r.Total);
@@ -58,7 +58,7 @@ namespace GameServer
             r.End = Now();
             lotDrawn.Add(r);
             // only the winner is told: Duobao opens DBWinDetail, which shows a won period
-            if (r.Win.P != null) { r.Win.P.Extra["lotteryWin"] = true; AddPrize(r.Win.P, r.Goods, 0); }
+            if (r.Win.Player != null) { r.Win.Player.Extra["lotteryWin"] = true; AddPrize(r.Win.Player, r.Goods, 0); }
             NewLotPeriod(r.Goods, r.Price, r.Total);
             return s;
         }
@@ -77,7 +77,7 @@ namespace GameServer
         static JArray Runs(LotPeriod r, PlayerData p)
         {
             var runs = new JArray();
-            foreach (var s in r.Sales.Where(x => x.P == p))
+            foreach (var s in r.Sales.Where(x => x.Player == p))
                 if (runs.Last is JArray l && (long)l[0] + (int)l[1] == s.First) l[1] = (int)l[1] + s.Count;
                 else runs.Add(new JArray(s.First, s.Count));
             return runs;
@@ -88,13 +88,13 @@ namespace GameServer
             var o = new JObject { ["id"] = r.Goods, ["pi"] = r.Id, ["et"] = r.End };
             if (p != null)
             {
-                o["tn"] = r.Sales.Where(x => x.P == p).Sum(x => x.Count);
-                o["ws"] = r.End == 0 ? 0 : r.Win.P == p ? 1 : 2;
+                o["tn"] = r.Sales.Where(x => x.Player == p).Sum(x => x.Count);
+                o["ws"] = r.End == 0 ? 0 : r.Win.Player == p ? 1 : 2;
             }
             if (r.End == 0) return o;
             o["wc"] = r.WinCode;
-            o["wn"] = NameOf(r.Win.P, r.Win.Bot);
-            o["wh"] = HeadOf(r.Win.P, r.Win.Bot);
+            o["wn"] = NameOf(r.Win.Player, r.Win.Bot);
+            o["wh"] = HeadOf(r.Win.Player, r.Win.Bot);
             return o;
         }
 
@@ -120,7 +120,7 @@ namespace GameServer
                     ["id"] = r.Goods, ["periodId"] = r.Id, ["totalTicketNum"] = r.Total, ["soldTicketNum"] = r.Sold, ["ticketCodes"] = Runs(r, p),
                     ["curPeriodPurchaseRecord"] = new JArray(r.Sales.AsEnumerable().Reverse().Select(s => new JObject
                     {
-                        ["un"] = NameOf(s.P, s.Bot), ["uh"] = HeadOf(s.P, s.Bot), ["tn"] = s.Count, ["tm"] = s.Time,
+                        ["un"] = NameOf(s.Player, s.Bot), ["uh"] = HeadOf(s.Player, s.Bot), ["tn"] = s.Count, ["tm"] = s.Time,
                     })),
                     ["endPeriodWinRecord"] = new JArray(lotDrawn.AsEnumerable().Reverse().Where(x => x.Goods == r.Goods).Select(x => Drawn(x))),
                 };
@@ -149,13 +149,13 @@ namespace GameServer
             });
             Register("lotteryParticipationRecord", (p, d) => new JObject
             {
-                ["participationRecord"] = new JArray(lotPeriods.Where(r => r.Sales.Any(s => s.P == p)).OrderByDescending(r => r.Id).Select(r => Drawn(r, p))),
+                ["participationRecord"] = new JArray(lotPeriods.Where(r => r.Sales.Any(s => s.Player == p)).OrderByDescending(r => r.Id).Select(r => Drawn(r, p))),
             });
             Register("lotteryEndPeriodList", (p, d) => new JObject { ["endPeriodList"] = new JArray(lotDrawn.AsEnumerable().Reverse().Select(r => Drawn(r))) });
             Register("lotteryWinInfo", (p, d) =>
             {
                 p.Extra["lotteryWin"] = false;
-                return new JObject { ["winInfo"] = new JArray(lotDrawn.AsEnumerable().Reverse().Where(r => r.Win.P == p).Select(r => Drawn(r, p))) };
+                return new JObject { ["winInfo"] = new JArray(lotDrawn.AsEnumerable().Reverse().Where(r => r.Win.Player == p).Select(r => Drawn(r, p))) };
             });
         }
     }

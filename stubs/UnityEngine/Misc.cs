@@ -59,13 +59,13 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> data;
-        static string File_ => Path.Combine(Application.persistentDataPath, "playerprefs.json");
+        static string PrefsFile => Path.Combine(Application.persistentDataPath, "playerprefs.json");
         static Dictionary<string, object> Data
         {
             get
             {
                 if (data == null)
-                    data = File.Exists(File_) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(File_)) : new Dictionary<string, object>();
+                    data = File.Exists(PrefsFile) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(PrefsFile)) : new Dictionary<string, object>();
                 return data;
             }
         }
@@ -79,7 +79,7 @@ namespace UnityEngine
         public static bool HasKey(string k) { return Data.ContainsKey(k); }
         public static void DeleteKey(string k) { Data.Remove(k); Save(); }
         public static void DeleteAll() { Data.Clear(); Save(); }
-        public static void Save() { File.WriteAllText(File_, JsonConvert.SerializeObject(Data)); }
+        public static void Save() { File.WriteAllText(PrefsFile, JsonConvert.SerializeObject(Data)); }
     }
 
     public static class Screen
