@@ -65,13 +65,13 @@ public class AddressView : TTUIPage
             Global.mToastMgr.CreatToast("详细地址不能为空！");
             return;
         }
-        JObject playerAdress = JObject.Parse("{}");
-        playerAdress.Add("name", m_nameInPut.text);
-        playerAdress.Add("phone", m_phoneInPut.text);
-        playerAdress.Add("city", m_cityInPut.text);
-        playerAdress.Add("detail", m_detailInPut.text);
+        JObject playerAddress = JObject.Parse("{}");
+        playerAddress.Add("name", m_nameInPut.text);
+        playerAddress.Add("phone", m_phoneInPut.text);
+        playerAddress.Add("city", m_cityInPut.text);
+        playerAddress.Add("detail", m_detailInPut.text);
 
-        PlayerPrefs.SetString("playerAddress", playerAdress.ToString());
+        PlayerPrefs.SetString("playerAddress", playerAddress.ToString());
         // Flushes to disk now rather than waiting for quit.
         PlayerPrefs.Save();
 

@@ -19,7 +19,7 @@ public class ConfirmOrderView : TTUIPage
     {
         UIUtils.AddBtnCallback(gameObject, "Button_Close", GoBack);
         UIUtils.AddBtnCallback(gameObject, "Button_confirm", OnConfirm);
-        UIUtils.AddBtnCallback(gameObject, "Button_address", OnOpenAdress);
+        UIUtils.AddBtnCallback(gameObject, "Button_address", OnOpenAddress);
         // Redraws the address when AddressView saves. The handler is unsubscribed in OnDestroy so
         // it does not outlive the page.
         EventKit.Subscribe("updateAdress", SetAddressDetail);
@@ -39,7 +39,7 @@ public class ConfirmOrderView : TTUIPage
         SetAddressDetail();
         UpdateLayout();
     }
-    private void OnOpenAdress()
+    private void OnOpenAddress()
     {
         Global.mUIMgr.OpenPopUI("AddressView", null);
     }
@@ -96,13 +96,13 @@ public class ConfirmOrderView : TTUIPage
         }
 
         JObject sendData = JObject.Parse("{}");
-        JObject playerAdress = JObject.Parse(PlayerPrefs.GetString("playerAddress"));
+        JObject playerAddress = JObject.Parse(PlayerPrefs.GetString("playerAddress"));
 
         sendData.Add("userId", Global.mPlayer["userId"]);
-        sendData.Add("phone", playerAdress["phone"]);
-        sendData.Add("receiveName", playerAdress["name"]);
+        sendData.Add("phone", playerAddress["phone"]);
+        sendData.Add("receiveName", playerAddress["name"]);
         // City and detail are joined with no separator.
-        sendData.Add("address", (string)playerAdress["city"]+(string)playerAdress["detail"]);
+        sendData.Add("address", (string)playerAddress["city"]+(string)playerAddress["detail"]);
         sendData.Add("unionid", Global.mPlayer["unionId"]);
         sendData.Add("seed", Global.mPlayer["seed"]);
 

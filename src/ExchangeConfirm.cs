@@ -42,14 +42,14 @@ public class ExchangeConfirm : TTUIPage
         mLoopListView.InitListView(0, OnGetRowItemByIndex);
         mTop_Detail = GetChildByName(go, "Top_Detail");
         // Stays subscribed from Awake to OnDestroy, so the broadcast in OnEnter always reaches
-        // UpdateSelcet.
-        EventKit.Subscribe<int>("ColorItemsClicked", UpdateSelcet);
+        // UpdateSelect.
+        EventKit.Subscribe<int>("ColorItemsClicked", UpdateSelect);
     }
 
     public override void OnDestroy()
     {
         base.OnDestroy();
-        EventKit.Unsubscribe<int>("ColorItemsClicked", UpdateSelcet);
+        EventKit.Unsubscribe<int>("ColorItemsClicked", UpdateSelect);
     }
 
     private void OnPaySucess(JObject data = null)
@@ -96,7 +96,7 @@ public class ExchangeConfirm : TTUIPage
         EventKit.Subscribe<JObject>("aliPayFailed", OnPayFailed);
     }
 
-    private void UpdateSelcet(int id)
+    private void UpdateSelect(int id)
     {
         mSelectColorId = id;
         var data = GetExchangeCfg(id);

@@ -31,11 +31,11 @@ public class ExchangeItem : MonoBehaviour
     {
         m_data = data;
         // The icon comes from the exchange config by id; the texts come from the row data.
-        var exchangData = UIHelper.GetExchangeCfg((int) m_data["id"]);
+        var exchangeData = UIHelper.GetExchangeCfg((int) m_data["id"]);
         UIUtils.UpdateText(gameObject, "Text_name", (string) m_data["name"]);
         UIUtils.UpdateText(gameObject, "Text_ori_price", "市场价：RMB" + (int) m_data["prix"] + string.Empty);
         UIUtils.UpdateText(gameObject, "Text_coin_price", "RMB " + (int) m_data["dispay"] + "+ ");
         UIUtils.UpdateText(gameObject, "Text_price", (string) m_data["price"]);
-        UIUtils.UpdateImage(gameObject, "Image_Icon", (string) exchangData["icon"]);
+        UIUtils.UpdateImage(gameObject, "Image_Icon", (string) exchangeData["icon"]);
     }
 }

@@ -22,7 +22,7 @@ public class ExchangeView : TTUIPage
     private JArray mExchangeData;
     private LoopListView2 mLoopListView;
     private int mSelectIndex;
-    private JArray mSelcetData;
+    private JArray mSelectData;
 
     public override void Awake(GameObject go)
     {
@@ -82,7 +82,7 @@ public class ExchangeView : TTUIPage
 
     private LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)
     {
-        if (index < 0 || index >= mSelcetData.Count)
+        if (index < 0 || index >= mSelectData.Count)
         {
             return null;
         }
@@ -95,7 +95,7 @@ public class ExchangeView : TTUIPage
             itemScript.Init();
         }
 
-        itemScript.UpdateData((JObject) mSelcetData[index]);
+        itemScript.UpdateData((JObject) mSelectData[index]);
         return item;
     }
 
@@ -117,8 +117,8 @@ public class ExchangeView : TTUIPage
         GetChildByName(gameObject, "Image_bg_1").SetActive(mSelectIndex == 0);
         GetChildByName(gameObject, "Image_bg_2").SetActive(mSelectIndex == 1);
         // Switching tabs swaps the data and resets the row count, which rebuilds the list.
-        mSelcetData = (JArray) mExchangeData[mSelectIndex];
-        mLoopListView.SetListItemCount(mSelcetData.Count);
+        mSelectData = (JArray) mExchangeData[mSelectIndex];
+        mLoopListView.SetListItemCount(mSelectData.Count);
     }
 
     private void OnExchangeItemClicked(JObject itemData)

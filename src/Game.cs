@@ -169,7 +169,7 @@ public class Game : MonoBehaviour
             return;
         }
 
-        // Revives count across the whole run. After the third, OnKinfeCollisionFinished goes
+        // Revives count across the whole run. After the third, OnKnifeCollisionFinished goes
         // straight to GameOver instead of offering a revive.
         mReliveUseCount++;
         if (mReliveUseCount >= 3)
@@ -207,7 +207,7 @@ public class Game : MonoBehaviour
     /// <summary>
     /// Reached on timeout and after the knife-hit animation.
     /// </summary>
-    private void OnKinfeCollisionFinished()
+    private void OnKnifeCollisionFinished()
     {
         if(mIsTestGame)
         {
@@ -252,7 +252,7 @@ public class Game : MonoBehaviour
         if(mPlayedTime > mLevelDuration)
         {
             mIsPlaying = false;
-            OnKinfeCollisionFinished();
+            OnKnifeCollisionFinished();
             return;
         }
 
@@ -268,7 +268,7 @@ public class Game : MonoBehaviour
         {
             return;
         }
-        Boolean isCollision = CheckCollistionForPlate();
+        Boolean isCollision = CheckCollisionForPlate();
         if (mIsPlaying)
         {
             // The level is cleared once the reserve is empty and the last knife has landed.
@@ -422,7 +422,7 @@ public class Game : MonoBehaviour
         skeletonGraphic.AnimationState.Complete += delegate
         {
             kh.SetActive(false);
-            OnKinfeCollisionFinished();
+            OnKnifeCollisionFinished();
         };
 
         skeletonGraphic.AnimationState.SetAnimation(0, "khDH1", false);
@@ -444,7 +444,7 @@ public class Game : MonoBehaviour
         UIUtils.UpdateText(gameObject, "Text_remain_num", mCurRemineKife + string.Empty);
     }
 
-    private bool CheckCollistionForPlate()
+    private bool CheckCollisionForPlate()
     {
         if (mFlyingItemScripts.Count == 0)
         {

@@ -21,7 +21,7 @@ public class GameFail : TTUIPage
 
     public override void Awake(GameObject go)
     {
-        UIUtils.AddBtnCallback(gameObject, "Button_play_again", PlayAgin);
+        UIUtils.AddBtnCallback(gameObject, "Button_play_again", PlayAgain);
         UIUtils.AddBtnCallback(gameObject, "Button_skip", GoHall);
         UIUtils.AddBtnCallback(gameObject, "Button_share", Invite);
 
@@ -171,7 +171,7 @@ public class GameFail : TTUIPage
         UIUtils.GetChildByName(gameObject, "Text_cost").transform.localPosition = new Vector3(offset, pos.y, pos.z);
     }
 
-    private void PlayAgin()
+    private void PlayAgain()
     {
         int price = (int)m_params["lipsCfg"]["cost"];
         // Coins are checked before Game asks the server to start a new game. GoBack runs only once

@@ -16,7 +16,7 @@ public class LipsticksView: TTUIPage
 
     private JObject mUnShipData = JObject.Parse("{}");
     private JObject mOnShipData = JObject.Parse("{}");
-    private JObject mShipedData = JObject.Parse("{}");
+    private JObject mShippedData = JObject.Parse("{}");
 
     public LipsticksView() : base(UIType.PopUp, UIMode.DoNothing, UICollider.None)
     {
@@ -34,7 +34,7 @@ public class LipsticksView: TTUIPage
         // Order must match the tab indices 0 to 2 that Button1 to Button3 pass to SelectView.
         mSubViewActions.Add(InitUnshipList);
         mSubViewActions.Add(InitOnShipList);
-        mSubViewActions.Add(InitShipedList);
+        mSubViewActions.Add(InitShippedList);
 
         // Data is fetched through this event, so OnEnter and a successful order in
         // ConfirmOrderView both trigger a refetch.
@@ -113,7 +113,7 @@ public class LipsticksView: TTUIPage
         // throw on duplicates.
         mUnShipData.RemoveAll();
         mOnShipData.RemoveAll();
-        mShipedData.RemoveAll();
+        mShippedData.RemoveAll();
 
         foreach (var item in itemDatas)
         {
@@ -128,7 +128,7 @@ public class LipsticksView: TTUIPage
                     mOnShipData.Add(item.Key, info);
                     break;
                 case 2:
-                    mShipedData.Add(item.Key, info);
+                    mShippedData.Add(item.Key, info);
                     break;
                 default:
                     break;
@@ -208,14 +208,14 @@ public class LipsticksView: TTUIPage
 
     }
 
-    private void InitShipedList()
+    private void InitShippedList()
     {
         var itemsLayout = UIUtils.GetChildByName(gameObject, "ListLayout");
         // Shipped rows reuse the OnShipItem template and show express_no as their description.
         var itemTpl = UIUtils.GetChildByName(gameObject, "OnShipItem");
         UIUtils.RemoveAllChildren(itemsLayout);
-        mNoALert.SetActive(mShipedData.Count == 0);
-        foreach (var item in mShipedData)
+        mNoALert.SetActive(mShippedData.Count == 0);
+        foreach (var item in mShippedData)
         {
             JObject itemData = (JObject)item.Value;
             JObject exchangeCfg = UIHelper.GetExchangeCfg((int)itemData["goods_id"]);

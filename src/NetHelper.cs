@@ -22,7 +22,7 @@ public class NetHelper {
 		return mInstance;
 	}
 
-	private string GetUidSufix()
+	private string GetUidSuffix()
 	{
 		string suffix = "unionId=" + Global.mPlayer.GetValue("unionId") + "&seed=" + Global.mPlayer.GetValue("seed") 
 			+ "&versionInfo=" + NativeHelper.GetInstance().GetAppVersionInfo();
@@ -71,7 +71,7 @@ public class NetHelper {
     
     public void DoSign(Action<JObject> callback = null)
 	{
-		string uri = Global.mCfg.BaseUrl + "/sign?" + GetUidSufix ();
+		string uri = Global.mCfg.BaseUrl + "/sign?" + GetUidSuffix ();
 		var reqData = new JObject ();
 		Global.mHttpUtil.Post(uri, reqData.ToString(),(int ret, JObject resp)=>{
 			if((int)resp["errorCode"] == 0){
@@ -84,7 +84,7 @@ public class NetHelper {
 	}
 	public void DoStartGameReq(int itemId, int gameType, Action<JObject> callback)
 	{
-		string uri = Global.mCfg.BaseUrl + "/startGame?" + GetUidSufix ();
+		string uri = Global.mCfg.BaseUrl + "/startGame?" + GetUidSuffix ();
 
         if (gameType == 4)
         {
@@ -111,7 +111,7 @@ public class NetHelper {
 
 	public void ResEndGame(string orderId, string record, int isWin, Action<JObject> callback)
 	{
-		string uri = Global.mCfg.BaseUrl + "/endGame?" + GetUidSufix ();
+		string uri = Global.mCfg.BaseUrl + "/endGame?" + GetUidSuffix ();
 		var data = JObject.Parse("{}");
 		data.Add ("orderId", orderId);
 		data.Add ("record", record);
@@ -269,7 +269,7 @@ public class NetHelper {
 
 	public void ReqModifyPlayerInfo( JObject param, Action<JObject> callback )
 	{
-		string uri = Global.mCfg.OrderUrl + "/khj/phone/checkcode?" + GetUidSufix();
+		string uri = Global.mCfg.OrderUrl + "/khj/phone/checkcode?" + GetUidSuffix();
 		Global.mHttpUtil.Post_Backend(uri, param, (int ret, JObject resp) => {
 			if(ret == 0 && callback != null){
 				if(resp["code"] == null){
@@ -282,7 +282,7 @@ public class NetHelper {
 
 	public void ReqGetVerifyCode( string phoneNum, Action<JObject> callback )
 	{
-		string uri = Global.mCfg.OrderUrl + "/khj/phone/sendcode?" + GetUidSufix();
+		string uri = Global.mCfg.OrderUrl + "/khj/phone/sendcode?" + GetUidSuffix();
 		var jsonObj = JObject.Parse("{}");
 		jsonObj.Add("phone", phoneNum);
 		Global.mHttpUtil.Post_Backend(uri, jsonObj, (int ret, JObject resp) => {

@@ -151,7 +151,7 @@ public class PlayerSettingView : TTUIPage
 
             if (mIsChangePhone)
             {
-                if (!CheckCodeValiad())
+                if (!CheckCodeValid())
                 {
                     m_verifycodeInPut.text = string.Empty;
                     return;
@@ -255,7 +255,7 @@ public class PlayerSettingView : TTUIPage
     /// <summary>
     /// The code must pass IsNumber and be exactly 4 characters, e.g. "0427".
     /// </summary>
-    private Boolean CheckCodeValiad()
+    private Boolean CheckCodeValid()
     {
         Boolean isValid = false;
         String str_code = m_verifycodeInPut.text;

@@ -62,8 +62,8 @@ public class TimeCard : TTUIPage
         {
             // After the countdown reaches zero, the panel refreshes only while the countdown label
             // is still visible.
-            bool timeLable = UIUtils.GetChildByName(gameObject, "Text_CountDown").activeInHierarchy;
-            if (timeLable)
+            bool countDownShown = UIUtils.GetChildByName(gameObject, "Text_CountDown").activeInHierarchy;
+            if (countDownShown)
             {
                 UpdateDetail();
             }

@@ -51,7 +51,7 @@ public class UIUtils : MonoBehaviour {
     /// <summary>
     /// The MonoBehaviour constraint still admits Unity UI components such as Text and Image.
     /// </summary>
-    public static T GetChildComponet<T>(GameObject parentObj, string childName) where T : MonoBehaviour
+    public static T GetChildComponent<T>(GameObject parentObj, string childName) where T : MonoBehaviour
     {
         GameObject child = GetChildByName(parentObj, childName);
         if (child)
@@ -203,7 +203,7 @@ public class UIUtils : MonoBehaviour {
     /// <summary>
     /// Does nothing unless the caller starts it with StartCoroutine.
     /// </summary>
-    public static IEnumerator DelayFuc(Action action, float delaySeconds)
+    public static IEnumerator DelayFunc(Action action, float delaySeconds)
     {
         yield return new WaitForSeconds(delaySeconds);
         action();
